@@ -58,6 +58,13 @@ namespace _5580_Signal_Conditioner.Unit
             public int RangeEnd { get; set; }
         }
 
+        public enum Channels { CH1 = 1, CH2 = 2 }
+
+        /// <summary>
+        /// The number sent to the unit by "smod s N".
+        /// </summary>
+        public enum Ch2SensorModes { Single = 1, Dual = 2 }
+
         #region Constructors
 
         public Settings()

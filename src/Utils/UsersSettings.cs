@@ -139,7 +139,7 @@ namespace _5580_Signal_Conditioner.Utils
         /// Parses a range text like "0 - 10 mm/s" into (0, 10, "mm/s"); a single value like "10
         /// mils" gives start 0.
         /// </summary>
-        public static (double, double, string) GetFSRInfo(string fsr)
+        public static (double min, double max, string units) GetFSRInfo(string fsr)
         {
             double startRange = 0;
             double endRange;

@@ -2289,7 +2289,7 @@ namespace _5580_Signal_Conditioner.Views
                                 var fircCount = 5;
                                 do
                                 {
-                                    UnitCommands.FircCommand(serialPort, 0, "fib1");
+                                    UnitCommands.FircCommand(serialPort, 0, "fib1", "0", "0");
                                     serialPort.Write("\r");
                                     SetTimer(2000);
                                     do
@@ -2300,7 +2300,7 @@ namespace _5580_Signal_Conditioner.Views
                                     MainWindow.Set_FIR_Programmed_Status();
                                     if (waitFlag)
                                     {
-                                        UnitCommands.FircCommand(serialPort, 0, "fib2");
+                                        UnitCommands.FircCommand(serialPort, 0, "fib2", "0", "0");
                                         serialPort.Write("\r");
                                         SetTimer(2000);
                                         do

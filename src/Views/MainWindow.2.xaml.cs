@@ -10,7 +10,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using _5580_Signal_Conditioner.Unit;
 using _5580_Signal_Conditioner.Utils;
-using _5580_Signal_Conditioner.Utils.Dels;
+using static _5580_Signal_Conditioner.Utils.Dels;
 
 namespace _5580_Signal_Conditioner.Views
 {

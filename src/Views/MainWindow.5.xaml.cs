@@ -3,17 +3,13 @@ using System.IO.Ports;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using _5580_Signal_Conditioner.UI;
 using _5580_Signal_Conditioner.Utils;
-using _5580_Signal_Conditioner.Logging;
 using _5580_Signal_Conditioner.Unit;
 using System.Management;
 using System.Threading;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using _5580_Signal_Conditioner.Models;
 using Window = System.Windows.Window;
-using _5580_Signal_Conditioner.Properties;
 using MessageBox = System.Windows.MessageBox;
 
 

@@ -1,8 +1,6 @@
 using System;
 using System.IO.Ports;
 using System.Windows.Controls.Primitives;
-using _5580_Signal_Conditioner.Database;
-using _5580_Signal_Conditioner.Model;
 using System.Windows;
 using System.Threading.Tasks;
 using System.Management;
@@ -11,7 +9,7 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using _5580_Signal_Conditioner.Unit;
 using _5580_Signal_Conditioner.Utils;
-using _5580_Signal_Conditioner.Utils.Dels;
+using static _5580_Signal_Conditioner.Utils.Dels;
 
 namespace _5580_Signal_Conditioner.Views
 {

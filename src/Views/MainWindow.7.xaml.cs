@@ -1,17 +1,12 @@
-using PresentationFramework.Model;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using _5580_Signal_Conditioner.Ini;
-using _5580_Signal_Conditioner.Models;
-using _5580_Signal_Conditioner.Uut;
 using _5580_Signal_Conditioner.Utils;
 using System.Threading.Tasks;
 using System.Threading;
 using _5580_Signal_Conditioner.Unit;
-using PresentationFramework.Messages;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;

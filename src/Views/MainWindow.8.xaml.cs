@@ -203,7 +203,7 @@ namespace _5580_Signal_Conditioner.Views
                             {
                                 return;
                             }
-                            RelayResp = UnitCommands.InitiateRelayCommands(SerialPort, scRelay, "0");
+                            RelayResp = UnitCommands.InitiateRelayCommands(SerialPort, scRelay, "0", VersionManager.NotOkAlarmCompatible);
                         }
                         else
                         {
@@ -357,7 +357,7 @@ namespace _5580_Signal_Conditioner.Views
                 // are disabled. int.Parse throws on non-numeric text, and the catch handles it.
                 if (int.Parse(ConfigDictCH1["relayOut"]) != 0)
                 {
-                    resp = UnitCommands.InitiateRelayCommands(SerialPort, scRelay, "0");
+                    resp = UnitCommands.InitiateRelayCommands(SerialPort, scRelay, "0", VersionManager.NotOkAlarmCompatible);
                 }
                 else
                 {

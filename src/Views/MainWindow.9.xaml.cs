@@ -1,9 +1,5 @@
 using _5580_Signal_Conditioner.Unit;
 using _5580_Signal_Conditioner.Utils;
-using _5580_Signal_Conditioner.Utils.Command;
-using _5580_Signal_Conditioner.Utils.Command.Profinet;
-using _5580_Signal_Conditioner.Utils.Command.Reset;
-using _5580_Signal_Conditioner.Views.Pages;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -19,11 +15,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using walk = _5580_Signal_Conditioner.Unit.NormevexUnit;
-using static _5580_Signal_Conditioner.Unit.SignalConditioner;
 using Unit = _5580_Signal_Conditioner.Unit;
-using DbOps = _5580_Signal_Conditioner.Database;
-using static _5580_Signal_Conditioner.Utils.Constant;
-using static _5580_Signal_Conditioner.Utils.ExportCSV;
 using static _5580_Signal_Conditioner.Utils.UISetter;
 
 namespace _5580_Signal_Conditioner.Views

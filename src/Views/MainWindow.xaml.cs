@@ -1,5 +1,4 @@
 using _5580_Signal_Conditioner.DB;
-using _5580_Signal_Conditioner.Parser;
 using _5580_Signal_Conditioner.Utils;
 using _5580_Signal_Conditioner.Unit;
 using _5580_Signal_Conditioner.FS;
