@@ -31,6 +31,7 @@ namespace _5580_Signal_Conditioner.DB
  , [Scale] ASC
  );
  */
+    [Table("Signal_FilterRangeToTaps")]
     public class Signal_FIlterRangeToTap
     {
 
