@@ -432,7 +432,7 @@ namespace _5580_Signal_Conditioner.Views
             var tabs = new TabControl();
 
             #region Home screen
-            homeTab = new TabItem { Name = nameof(homeTab) };
+            homeTab = new TabItem { Name = nameof(homeTab), Header = "Home" };
             var homePanel = new StackPanel();
             homeTab.Content = homePanel;
 
@@ -480,27 +480,27 @@ namespace _5580_Signal_Conditioner.Views
             AddChildren(ConnectGrid, btnConnect);
 
             ChangeConfigGrid = new Grid { Name = nameof(ChangeConfigGrid) };
-            btnChangeConfig = new Button { Name = nameof(btnChangeConfig) };
+            btnChangeConfig = new Button { Name = nameof(btnChangeConfig), Content = "Change Configuration" };
             btnChangeConfig.Click += BtnChangeConfig_Click;
             AddChildren(ChangeConfigGrid, btnChangeConfig);
 
             RefreshGrid = new Grid { Name = nameof(RefreshGrid) };
-            btnRefresh = new Button { Name = nameof(btnRefresh) };
+            btnRefresh = new Button { Name = nameof(btnRefresh), Content = "Refresh" };
             btnRefresh.Click += BtnRefresh_Click;
             AddChildren(RefreshGrid, btnRefresh);
 
             RFGrid = new Grid { Name = nameof(RFGrid) };
-            btnRFConfig = new Button { Name = nameof(btnRFConfig) };
+            btnRFConfig = new Button { Name = nameof(btnRFConfig), Content = "Restore Factory Configuration" };
             btnRFConfig.Click += BtnRFConfig_Click;
             AddChildren(RFGrid, btnRFConfig);
 
             Simulation = new Grid { Name = nameof(Simulation) };
-            btnSimulationText = new TextBlock { Name = nameof(btnSimulationText) };
+            btnSimulationText = new TextBlock { Name = nameof(btnSimulationText), Text = "Enter Simulation Mode" };
             btnSimulation = new Button { Name = nameof(btnSimulation), Content = btnSimulationText };
             btnSimulation.Click += BtnSimulation_Click;
             AddChildren(Simulation, btnSimulation);
 
-            checkBoxUnits = new CheckBox { Name = nameof(checkBoxUnits) };
+            checkBoxUnits = new CheckBox { Name = nameof(checkBoxUnits), Content = "Metric Units" };
             checkBoxUnits.Click += ToggleUnitsPrompt;
 
             statusGrid = new Grid { Name = nameof(statusGrid) };
@@ -527,7 +527,7 @@ namespace _5580_Signal_Conditioner.Views
             #endregion
 
             #region Relay screen
-            switchTab = new TabItem { Name = nameof(switchTab) };
+            switchTab = new TabItem { Name = nameof(switchTab), Header = "Relays" };
             var relayPanel = new StackPanel();
             switchTab.Content = relayPanel;
 
@@ -588,11 +588,11 @@ namespace _5580_Signal_Conditioner.Views
             ch1AlertTimeDelay.PreviewKeyDown += TextBox_PreviewKeyDown;
             ch1AlertTimeDelay.PreviewTextInput += NumericInputPreview;
             channel1AsecText = new TextBlock { Name = nameof(channel1AsecText) };
-            ch1AlertLatch = new CheckBox { Name = nameof(ch1AlertLatch) };
+            ch1AlertLatch = new CheckBox { Name = nameof(ch1AlertLatch), Content = "Latch" };
             ch1AlertLatch.Click += Ch1AlertLatch_Click;
-            ch1AlertSensNotOk = new CheckBox { Name = nameof(ch1AlertSensNotOk) };
+            ch1AlertSensNotOk = new CheckBox { Name = nameof(ch1AlertSensNotOk), Content = "Sensor Not OK" };
             ch1AlertSensNotOk.Click += Ch1AlertSensNotOk_Click;
-            ch1AlertFSRNotOk = new CheckBox { Name = nameof(ch1AlertFSRNotOk) };
+            ch1AlertFSRNotOk = new CheckBox { Name = nameof(ch1AlertFSRNotOk), Content = "FSR Not OK" };
             ch1AlertFSRNotOk.Click += Ch1AlertFSRNotOk_Click;
             ch1AlertFSRViewbox = new Viewbox { Name = nameof(ch1AlertFSRViewbox), Child = ch1AlertFSRNotOk };
 
@@ -612,11 +612,11 @@ namespace _5580_Signal_Conditioner.Views
             ch1DangerTimeDelay.PreviewKeyDown += TextBox_PreviewKeyDown;
             ch1DangerTimeDelay.PreviewTextInput += NumericInputPreview;
             channel1DsecText = new TextBlock { Name = nameof(channel1DsecText) };
-            ch1DangerLatch = new CheckBox { Name = nameof(ch1DangerLatch) };
+            ch1DangerLatch = new CheckBox { Name = nameof(ch1DangerLatch), Content = "Latch" };
             ch1DangerLatch.Click += Ch1DangerLatch_Click;
-            ch1DangerSensNotOk = new CheckBox { Name = nameof(ch1DangerSensNotOk) };
+            ch1DangerSensNotOk = new CheckBox { Name = nameof(ch1DangerSensNotOk), Content = "Sensor Not OK" };
             ch1DangerSensNotOk.Click += Ch1DangerSensNotOk_Click;
-            ch1DangerFSRNotOk = new CheckBox { Name = nameof(ch1DangerFSRNotOk) };
+            ch1DangerFSRNotOk = new CheckBox { Name = nameof(ch1DangerFSRNotOk), Content = "FSR Not OK" };
             ch1DangerFSRNotOk.Click += Ch1DangerFSRNotOk_Click;
             ch1DangerFSRViewbox = new Viewbox { Name = nameof(ch1DangerFSRViewbox), Child = ch1DangerFSRNotOk };
 
@@ -636,11 +636,11 @@ namespace _5580_Signal_Conditioner.Views
             ch2AlertTimeDelay.PreviewKeyDown += TextBox_PreviewKeyDown;
             ch2AlertTimeDelay.PreviewTextInput += NumericInputPreview;
             channel2AsecText = new TextBlock { Name = nameof(channel2AsecText) };
-            ch2AlertLatch = new CheckBox { Name = nameof(ch2AlertLatch) };
+            ch2AlertLatch = new CheckBox { Name = nameof(ch2AlertLatch), Content = "Latch" };
             ch2AlertLatch.Click += Ch2AlertLatch_Click;
-            ch2AlertSensNotOk = new CheckBox { Name = nameof(ch2AlertSensNotOk) };
+            ch2AlertSensNotOk = new CheckBox { Name = nameof(ch2AlertSensNotOk), Content = "Sensor Not OK" };
             ch2AlertSensNotOk.Click += Ch2AlertSensNotOk_Click;
-            ch2AlertFSRNotOk = new CheckBox { Name = nameof(ch2AlertFSRNotOk) };
+            ch2AlertFSRNotOk = new CheckBox { Name = nameof(ch2AlertFSRNotOk), Content = "FSR Not OK" };
             ch2AlertFSRNotOk.Click += Ch2AlertFSRNotOk_Click;
             ch2AlertFSRViewbox = new Viewbox { Name = nameof(ch2AlertFSRViewbox), Child = ch2AlertFSRNotOk };
 
@@ -660,26 +660,26 @@ namespace _5580_Signal_Conditioner.Views
             ch2DangerTimeDelay.PreviewKeyDown += TextBox_PreviewKeyDown;
             ch2DangerTimeDelay.PreviewTextInput += NumericInputPreview;
             channel2DsecText = new TextBlock { Name = nameof(channel2DsecText) };
-            ch2DangerLatch = new CheckBox { Name = nameof(ch2DangerLatch) };
+            ch2DangerLatch = new CheckBox { Name = nameof(ch2DangerLatch), Content = "Latch" };
             ch2DangerLatch.Click += Ch2DangerLatch_Click;
-            ch2DangerSensNotOk = new CheckBox { Name = nameof(ch2DangerSensNotOk) };
+            ch2DangerSensNotOk = new CheckBox { Name = nameof(ch2DangerSensNotOk), Content = "Sensor Not OK" };
             ch2DangerSensNotOk.Click += Ch2DangerSensNotOk_Click;
-            ch2DangerFSRNotOk = new CheckBox { Name = nameof(ch2DangerFSRNotOk) };
+            ch2DangerFSRNotOk = new CheckBox { Name = nameof(ch2DangerFSRNotOk), Content = "FSR Not OK" };
             ch2DangerFSRNotOk.Click += Ch2DangerFSRNotOk_Click;
             ch2DangerFSRViewbox = new Viewbox { Name = nameof(ch2DangerFSRViewbox), Child = ch2DangerFSRNotOk };
 
             SILInfoTxt = new TextBlock { Name = nameof(SILInfoTxt) };
-            btnStartupDelay = new Button { Name = nameof(btnStartupDelay) };
+            btnStartupDelay = new Button { Name = nameof(btnStartupDelay), Content = "Startup Delay" };
             btnStartupDelay.Click += BtnStartUpDelay_Click;
 
             NormallyOpenCloseSelect = new StackPanel { Name = nameof(NormallyOpenCloseSelect) };
-            FailSafe = new RadioButton { Name = nameof(FailSafe) };
+            FailSafe = new RadioButton { Name = nameof(FailSafe), Content = "Fail Safe" };
             FailSafe.Checked += RadioButtonFailSafe_Checked;
-            NotFailSafe = new RadioButton { Name = nameof(NotFailSafe) };
+            NotFailSafe = new RadioButton { Name = nameof(NotFailSafe), Content = "Not Fail Safe" };
             NotFailSafe.Checked += RadioButtonNotFailSafe_Checked;
             AddChildren(NormallyOpenCloseSelect, FailSafe, NotFailSafe);
 
-            btnSendRelaySettings = new Button { Name = nameof(btnSendRelaySettings) };
+            btnSendRelaySettings = new Button { Name = nameof(btnSendRelaySettings), Content = "Send Relay Settings" };
             btnSendRelaySettings.Click += BtnSendRelaySettings_Click;
             notokNote = new TextBlock { Name = nameof(notokNote) };
 
@@ -705,7 +705,7 @@ namespace _5580_Signal_Conditioner.Views
             #endregion
 
             #region Rod drop
-            rodDropTab = new TabItem { Name = nameof(rodDropTab) };
+            rodDropTab = new TabItem { Name = nameof(rodDropTab), Header = "Rod Drop" };
             var rodDropPanel = new StackPanel();
             rodDropTab.Content = rodDropPanel;
 
@@ -739,9 +739,9 @@ namespace _5580_Signal_Conditioner.Views
             ch1RPInputTB.PreviewTextInput += TextBox_PreviewTextInput;
             ch1RPunits = new TextBlock { Name = nameof(ch1RPunits) };
             ch1RPnote = new TextBlock { Name = nameof(ch1RPnote) };
-            radioBtnCh1RD = new RadioButton { Name = nameof(radioBtnCh1RD) };
+            radioBtnCh1RD = new RadioButton { Name = nameof(radioBtnCh1RD), GroupName = nameof(radioBtnCh1RD), Content = "Enable Rod Drop" };
             radioBtnCh1RD.Click += RodDropEnableCH1_Checked;
-            updatech1 = new Button { Name = nameof(updatech1) };
+            updatech1 = new Button { Name = nameof(updatech1), Content = "Update" };
             updatech1.Click += RodDropUpdateCH1_Click;
             ch1RDlabel = new TextBlock { Name = nameof(ch1RDlabel) };
             calculatedCh1RD = new TextBlock { Name = nameof(calculatedCh1RD) };
@@ -764,9 +764,9 @@ namespace _5580_Signal_Conditioner.Views
             ch2RPInputTB.PreviewTextInput += TextBox_PreviewTextInput;
             ch2RPunits = new TextBlock { Name = nameof(ch2RPunits) };
             ch2RPnote = new TextBlock { Name = nameof(ch2RPnote) };
-            radioBtnCh2RD = new RadioButton { Name = nameof(radioBtnCh2RD) };
+            radioBtnCh2RD = new RadioButton { Name = nameof(radioBtnCh2RD), GroupName = nameof(radioBtnCh2RD), Content = "Enable Rod Drop" };
             radioBtnCh2RD.Click += RodDropEnabledCH2_Checked;
-            updatech2 = new Button { Name = nameof(updatech2) };
+            updatech2 = new Button { Name = nameof(updatech2), Content = "Update" };
             updatech2.Click += RodDropUpdateCH2_Click;
             ch2RDlabel = new TextBlock { Name = nameof(ch2RDlabel) };
             calculatedCh2RD = new TextBlock { Name = nameof(calculatedCh2RD) };
@@ -782,7 +782,7 @@ namespace _5580_Signal_Conditioner.Views
             #endregion
 
             #region Advanced settings
-            advancedSettings = new TabItem { Name = nameof(advancedSettings) };
+            advancedSettings = new TabItem { Name = nameof(advancedSettings), Header = "Advanced Settings" };
             var advancedPanel = new StackPanel();
             advancedSettings.Content = advancedPanel;
 
@@ -798,7 +798,7 @@ namespace _5580_Signal_Conditioner.Views
             direction4_20CH2.SelectionChanged += Direction4_20_CH2SelectionChanged;
             AddChildren(ch2DirectionBox, directionCH2Text, direction4_20CH2);
 
-            btnSendSettings = new Button { Name = nameof(btnSendSettings) };
+            btnSendSettings = new Button { Name = nameof(btnSendSettings), Content = "Send Settings" };
             btnSendSettings.Click += BtnSendSettings_Click;
 
             SA6350Fix = new Grid { Name = nameof(SA6350Fix) };
@@ -810,7 +810,7 @@ namespace _5580_Signal_Conditioner.Views
             ch1ScaleTunningText = new TextBlock { Name = nameof(ch1ScaleTunningText) };
             Ch1ScaleInfo = new TextBox { Name = nameof(Ch1ScaleInfo) };
             ch1ScaleInputText = new TextBox { Name = nameof(ch1ScaleInputText) };
-            btnCh1SetSCale = new Button { Name = nameof(btnCh1SetSCale) };
+            btnCh1SetSCale = new Button { Name = nameof(btnCh1SetSCale), Content = "Set Scale" };
             btnCh1SetSCale.Click += BtnSetScaleCh1_Click;
             AddChildren(TunningGrid1, ch1ScaleText, ch1ScaleTunningText, Ch1ScaleInfo, ch1ScaleInputText, btnCh1SetSCale);
             TunningBorder1 = new Border { Name = nameof(TunningBorder1), Child = TunningGrid1 };
@@ -822,7 +822,7 @@ namespace _5580_Signal_Conditioner.Views
             ch2ScaleTunningText = new TextBlock { Name = nameof(ch2ScaleTunningText) };
             Ch2ScaleInfo = new TextBox { Name = nameof(Ch2ScaleInfo) };
             ch2ScaleInputText = new TextBox { Name = nameof(ch2ScaleInputText) };
-            btnCh2SetSCale = new Button { Name = nameof(btnCh2SetSCale) };
+            btnCh2SetSCale = new Button { Name = nameof(btnCh2SetSCale), Content = "Set Scale" };
             btnCh2SetSCale.Click += BtnSetScaleCh2_Click;
             AddChildren(TunningGrid2, ch2ScaleText, ch2ScaleTunningText, Ch2ScaleInfo, ch2ScaleInputText, btnCh2SetSCale);
             TunningBorder2 = new Border { Name = nameof(TunningBorder2), Child = TunningGrid2 };
@@ -830,7 +830,7 @@ namespace _5580_Signal_Conditioner.Views
             BtnStartTunningText = new TextBlock { Name = nameof(BtnStartTunningText) };
             BtnStartTunning = new Button { Name = nameof(BtnStartTunning), Content = BtnStartTunningText };
             BtnStartTunning.Click += BtnStartTunning_Click;
-            BtnTunningConnectText = new TextBlock { Name = nameof(BtnTunningConnectText) };
+            BtnTunningConnectText = new TextBlock { Name = nameof(BtnTunningConnectText), Text = "Connect" };
             BtnTunningConnect = new Button { Name = nameof(BtnTunningConnect), Content = BtnTunningConnectText };
             BtnTunningConnect.Click += BtnTunningConnect_Click;
 
@@ -841,7 +841,7 @@ namespace _5580_Signal_Conditioner.Views
             #endregion
 
             #region Impact
-            impactTab = new TabItem { Name = nameof(impactTab) };
+            impactTab = new TabItem { Name = nameof(impactTab), Header = "Impact" };
             var impactPanel = new StackPanel();
             impactTab.Content = impactPanel;
 
@@ -850,7 +850,7 @@ namespace _5580_Signal_Conditioner.Views
             actualThresholdLabelCH1 = new TextBlock { Name = nameof(actualThresholdLabelCH1) };
             actualPkValueCH1 = new TextBox { Name = nameof(actualPkValueCH1) };
             actualThresholdUnitsCH1 = new TextBlock { Name = nameof(actualThresholdUnitsCH1) };
-            btnGetPkCH1 = new Button { Name = nameof(btnGetPkCH1) };
+            btnGetPkCH1 = new Button { Name = nameof(btnGetPkCH1), Content = "Get Peak" };
             btnGetPkCH1.Click += GetImpactPeakCH1_Click;
             thresholdInputLabelCH1 = new TextBlock { Name = nameof(thresholdInputLabelCH1) };
             thresholdInputTextCH1 = new TextBox { Name = nameof(thresholdInputTextCH1) };
@@ -877,9 +877,9 @@ namespace _5580_Signal_Conditioner.Views
             toolTipImpactResetTimeCH1 = new Image { Name = nameof(toolTipImpactResetTimeCH1) };
             resetTimeCH1 = new TextBox { Name = nameof(resetTimeCH1) };
             resetTimeUnitsCH1 = new TextBlock { Name = nameof(resetTimeUnitsCH1) };
-            btnImpactResetCH1 = new Button { Name = nameof(btnImpactResetCH1) };
+            btnImpactResetCH1 = new Button { Name = nameof(btnImpactResetCH1), Content = "Reset" };
             btnImpactResetCH1.Click += BtnImpactResetCH1_Click;
-            btnImpactSendCH1 = new Button { Name = nameof(btnImpactSendCH1) };
+            btnImpactSendCH1 = new Button { Name = nameof(btnImpactSendCH1), Content = "Send" };
             btnImpactSendCH1.Click += BtnImpactSendCH1_Click;
             var impactGrid1 = new Grid();
             AddChildren(impactGrid1, toolTipImpactCH1, ImpactChannel1Label, actualThresholdLabelCH1, actualPkValueCH1,
@@ -895,7 +895,7 @@ namespace _5580_Signal_Conditioner.Views
             actualThresholdLabelCH2 = new TextBlock { Name = nameof(actualThresholdLabelCH2) };
             actualPkValueCH2 = new TextBox { Name = nameof(actualPkValueCH2) };
             actualThresholdUnitsCH2 = new TextBlock { Name = nameof(actualThresholdUnitsCH2) };
-            btnGetPkCH2 = new Button { Name = nameof(btnGetPkCH2) };
+            btnGetPkCH2 = new Button { Name = nameof(btnGetPkCH2), Content = "Get Peak" };
             btnGetPkCH2.Click += GetImpactPeakCH2_Click;
             thresholdInputLabelCH2 = new TextBlock { Name = nameof(thresholdInputLabelCH2) };
             thresholdInputTextCH2 = new TextBox { Name = nameof(thresholdInputTextCH2) };
@@ -922,9 +922,9 @@ namespace _5580_Signal_Conditioner.Views
             toolTipImpactResetTimeCH2 = new Image { Name = nameof(toolTipImpactResetTimeCH2) };
             resetTimeCH2 = new TextBox { Name = nameof(resetTimeCH2) };
             resetTimeUnitsCH2 = new TextBlock { Name = nameof(resetTimeUnitsCH2) };
-            btnImpactResetCH2 = new Button { Name = nameof(btnImpactResetCH2) };
+            btnImpactResetCH2 = new Button { Name = nameof(btnImpactResetCH2), Content = "Reset" };
             btnImpactResetCH2.Click += BtnImpactResetCH2_Click;
-            btnImpactSendCH2 = new Button { Name = nameof(btnImpactSendCH2) };
+            btnImpactSendCH2 = new Button { Name = nameof(btnImpactSendCH2), Content = "Send" };
             btnImpactSendCH2.Click += BtnImpactSendCH2_Click;
             var impactGrid2 = new Grid();
             AddChildren(impactGrid2, toolTipImpactCH2, ImpactChannel2Label, actualThresholdLabelCH2, actualPkValueCH2,
@@ -943,7 +943,7 @@ namespace _5580_Signal_Conditioner.Views
             #endregion
 
             #region Rod balance
-            rrTab = new TabItem { Name = nameof(rrTab) };
+            rrTab = new TabItem { Name = nameof(rrTab), Header = "Reverse Rotation" };
             var rrPanel = new StackPanel();
             rrTab.Content = rrPanel;
 
@@ -951,7 +951,7 @@ namespace _5580_Signal_Conditioner.Views
 
             rrDirectionBox = new Grid { Name = nameof(rrDirectionBox) };
             rrDirectionText = new TextBlock { Name = nameof(rrDirectionText) };
-            rrDirectionSelect = new ComboBox { Name = nameof(rrDirectionSelect) };
+            rrDirectionSelect = new ComboBox { Name = nameof(rrDirectionSelect), ItemsSource = new[] { "CW", "CCW" } };
             rrCWText = new TextBlock { Name = nameof(rrCWText) };
             rrCCWText = new TextBlock { Name = nameof(rrCCWText) };
             AddChildren(rrDirectionBox, rrDirectionText, rrDirectionSelect, rrCWText, rrCCWText);
@@ -968,7 +968,7 @@ namespace _5580_Signal_Conditioner.Views
             btnEnableRR = new Button { Name = nameof(btnEnableRR), Content = rrButtonText };
             btnEnableRR.Click += BtnEnableRR_Click;
             rrEnabledText = new TextBlock { Name = nameof(rrEnabledText) };
-            btnUpdateRR = new Button { Name = nameof(btnUpdateRR) };
+            btnUpdateRR = new Button { Name = nameof(btnUpdateRR), Content = "Update" };
             btnUpdateRR.Click += BtnUpdateRR_Click;
             AddChildren(rrButtonBox, btnEnableRR, rrEnabledText, btnUpdateRR);
 
@@ -1000,6 +1000,12 @@ namespace _5580_Signal_Conditioner.Views
             // unchanged.
             foreach (UIElement child in children)
             {
+                // A Grid gives each child a row of its own, in argument order.
+                if (parent is Grid grid)
+                {
+                    grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                    Grid.SetRow(child, grid.RowDefinitions.Count - 1);
+                }
                 // WPF throws if the element already belongs to another panel or is null, so each
                 // control may be passed to AddChildren only once.
                 parent.Children.Add(child);
