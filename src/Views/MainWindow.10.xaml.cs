@@ -238,7 +238,7 @@ namespace _5580_Signal_Conditioner.Views
         /// </summary>
         public static string Get_AlertNotOk() => SignalConditionerCH1.Relay.AlertSensorNotOk;
 
-        public static string Get_DangerNotOk() => SignalConditionerCH1.Relay.DangerNotOkStatus;
+        public static string Get_DangerNotOk() => SignalConditionerCH1.Relay.DangerSensorNotOk;
 
         public static NormevexUnit GetSigCondCH1() => SignalConditionerCH1;
 

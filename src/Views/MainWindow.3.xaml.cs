@@ -456,8 +456,8 @@ namespace _5580_Signal_Conditioner.Views
 
                                     if (VersionManager.NotOkAlarmCompatible)
                                     {
-                                        relays.AlertNotOkStatus = "d";
-                                        relays.DangerNotOkStatus = "d";
+                                        relays.AlertSensorNotOk = "d";
+                                        relays.DangerSensorNotOk = "d";
                                     }
 
                                     if (!UnitCommands.InitiateRelayCommands(
