@@ -1128,7 +1128,7 @@ namespace _5580_Signal_Conditioner.Unit
                             }
                             MainWindow.Set_Conditioner_Ready_Flag();
                         }
-                        else if (MainWindow.Get_FIR_Programmed_Status() == false && waitFlag == true)
+                        else if (MainWindow.Get_FIR_Programmed_Status() == false && waitFlag == false)
                         {
                             restartFilterDefaultFIRA = true;
                             retries5--;

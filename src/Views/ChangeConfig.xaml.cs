@@ -192,6 +192,8 @@ namespace _5580_Signal_Conditioner.Views
         /// </summary>
         private static void SetTimer(int milliseconds)
         {
+            // Each wait starts with the flag set, so an earlier time-out does not end it at once.
+            waitFlag = true;
             aTimer = new Timer(milliseconds);
             aTimer.Elapsed += OnTimedEvent;
             aTimer.AutoReset = true;
@@ -2401,7 +2403,7 @@ namespace _5580_Signal_Conditioner.Views
                         }
                         Thread.Sleep(100);
                         progressbarProgress.Report(90);
-                        // A false waitFlag means one of the timers above ran out; then "fact" is
+                        // A false waitFlag means the last timer above ran out; then "fact" is
                         // not sent and the user is asked to resend. Backwards-compatible mode
                         // skips those waits and sends it.
                         if (waitFlag || BackwardsCompatible)

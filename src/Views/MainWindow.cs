@@ -47,9 +47,9 @@ namespace _5580_Signal_Conditioner.Views
             int index = lineBuffer.IndexOf("\n");
 
 
-            // A carriage return sent before the newline stays in completeLine. Values read to the
-            // end of the line with Substring(start) can therefore keep a trailing "\r".
-            completeLine += lineBuffer.Substring(0, index);
+            // The unit ends its lines with "\r\n". The carriage return, which may have come in the
+            // previous chunk, is dropped, so values read to the end of the line end with the value.
+            completeLine = (completeLine + lineBuffer.Substring(0, index)).TrimEnd('\r');
 
             Console.WriteLine(completeLine);
 
@@ -920,8 +920,7 @@ namespace _5580_Signal_Conditioner.Views
                 start += "Ch2 RodDrop: ".Length;
 
                 string serialRodDrop = completeLine.Substring(start);
-                // The CH2 value runs to the end of the line, so any trailing character left there
-                // stops it from equalling "ON".
+                // The CH2 value runs to the end of the line.
                 SignalConditionerCH2.RodDrop.Enabled = serialRodDrop == "ON";
             }
 
