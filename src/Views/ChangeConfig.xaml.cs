@@ -677,8 +677,8 @@ namespace _5580_Signal_Conditioner.Views
                 cbFilterRange1.SelectedIndex = FilterRangeIndex(FilteritemsCh1, SignalConditionerCH1);
             }
 
-            cbFSR1.SelectedIndex = 0;
             cbSensorOutput1.SelectedIndex = 0;
+            cbFSR1.SelectedIndex = 0;
         }
 
         # endregion
@@ -1661,7 +1661,7 @@ namespace _5580_Signal_Conditioner.Views
                                 MainWindow.ConfigDictCH1 = ConfigUtils.ConfigDict(ModelCh1);
 
                                 ModelCh2 = tempConfig["inSignal"] + "-" + tempConfig["fsRange"] + "-" +
-                                     tempConfig["bpLow"] + "-" + tempConfig["bpHigh"] + "-" +
+                                     tempConfig["bpHigh"] + "-" + tempConfig["bpLow"] + "-" +
                                      tempConfig["sensIn"] + "-" + tempConfig["pulseRev"];
                                 MainWindow.ConfigDictCH2 = ConfigUtils.ConfigDict(ModelCh2);
                                 
@@ -1741,6 +1741,7 @@ namespace _5580_Signal_Conditioner.Views
 
                                     if (Access)
                                     {
+                                        ConfigCH2.EnableDisableMode = "e";
                                         // default values for channel id and keyways
                                         SendingConfig = true;
                                         // When channel 1's full scale is an impact code, channel 2
