@@ -54,12 +54,13 @@ using System.Collections.Generic;
 
         /// <summary>
         /// Loads the FIR1 and FIR2 taps, Q factors and checksums for the chosen filter range into
-        /// the channel. Taps are appended, so calling this twice without clearing the lists
-        /// duplicates them.
+        /// the channel. Both tap lists are emptied first, so they hold only this filter's taps.
         /// </summary>
         public void GetFilterTaps(UnitConfig Channel, Signal_FilterRange SelectedFilter)
         {
             var filterId = int.Parse(SelectedFilter.ID.ToString());
+            Channel.listFilterTapFIR1.Clear();
+            Channel.listFilterTapFIR2.Clear();
 
             using (var DB = new DatabaseContext())
             {
