@@ -34,6 +34,15 @@ namespace _5580_Signal_Conditioner.Views
                     "POWER CYCLE the device, then 'Connect'.\r\r");
             }
 
+            InterpretLines(lineBuffer);
+        }
+
+        /// <summary>
+        /// Parses each line the text completes; the text after the last newline is kept as the
+        /// start of the next line.
+        /// </summary>
+        private static void InterpretLines(String lineBuffer)
+        {
             // Without a newline the chunk is only appended and nothing is parsed. Parsing waits
             // until a later chunk closes the line.
             if (!lineBuffer.Contains("\n"))
@@ -42,8 +51,8 @@ namespace _5580_Signal_Conditioner.Views
                 return;
             }
 
-            // Only the first newline in the chunk is used. The text after it is carried over to
-            // the next call at the end of this method.
+            // The line ends at the first newline. The text after it is parsed at the end of this
+            // method in the same way.
             int index = lineBuffer.IndexOf("\n");
 
 
@@ -468,9 +477,9 @@ namespace _5580_Signal_Conditioner.Views
             {
                 int start = completeLine.IndexOf("SIL Approved: ", 0);
                 start += "SIL Approved: ".Length;
-                // This takes exactly three characters. "Yes" sets SILDevice, and any other three
-                // characters clear it. A shorter remainder makes Substring throw.
-                SignalConditionerCH1.UnitSettings.SILApproved = completeLine.Substring(start, 3);
+                // This takes at most three characters, to the end of the line. "Yes" sets
+                // SILDevice, and anything else, such as "No", clears it.
+                SignalConditionerCH1.UnitSettings.SILApproved = completeLine.Substring(start, Math.Min(3, completeLine.Length - start));
                 SignalConditionerCH1.UnitSettings.SILDevice = SignalConditionerCH1.UnitSettings.SILApproved == "Yes";
             }
 
@@ -1049,9 +1058,10 @@ namespace _5580_Signal_Conditioner.Views
                 SignalConditionerCH1.AfterReadFlag = true;
             }
 
-            // The text after the first newline becomes the start of the next line, and it is
-            // handled when a later chunk brings its newline.
-            completeLine = lineBuffer.Substring(index + 1);
+            // The text after the first newline starts a new line: any further lines it holds are
+            // parsed now, and the rest waits for a later chunk's newline.
+            completeLine = "";
+            InterpretLines(lineBuffer.Substring(index + 1));
         }
 
         #endregion
