@@ -470,7 +470,7 @@ namespace _5580_Signal_Conditioner.Views
                 MessageBox.Show("Device not connected", "Refresh", MessageBoxButton.OK, MessageBoxImage.Asterisk);
             }
             btnSimulation.IsEnabled = true;
-            btnConnect.IsEnabled = true;
+            btnConnect.IsEnabled = !SimulationMode;
 
             EnableButtons();
             btnChangeConfig.IsEnabled = !SignalConditionerCH1.RR.Enabled;

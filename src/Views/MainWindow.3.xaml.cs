@@ -1006,6 +1006,12 @@ namespace _5580_Signal_Conditioner.Views
             // The COM port list is refreshed before opening, so OpenPort works on the current
             // ports.
             ConnectPort.COMPortInfo.GetCOMPortsInfo();
+            // With no conditioner found there is no port to open.
+            if (ConnectPort.signalCOMPort == null)
+            {
+                portError = true;
+                return;
+            }
 
             SerialPort = ConnectPort.OpenPort();
             PortManager pManager;
