@@ -84,11 +84,10 @@ namespace _5580_Signal_Conditioner.Views
 
                 // Times are sent with a placeholder 3rd decimal (they are actually times with 2 decimal places)
                 // so multiply by 100.
-                SignalConditionerCH1.Relay.AlertDelayTime = $"{int.Parse(alertDelayInput) * 100}";
-                // The unit expects delays in hundredths of a second, so whole seconds are scaled.
-                // For example, "3" becomes "300". int.Parse accepts only whole numbers, so "1.5"
-                // throws and lands in the outer catch.
-                SignalConditionerCH1.Relay.DangerDelayTime = $"{int.Parse(dangerDelayInput) * 100}";
+                SignalConditionerCH1.Relay.AlertDelayTime = $"{Math.Round(double.Parse(alertDelayInput) * 100)}";
+                // The unit expects delays in whole hundredths of a second, so the seconds are
+                // scaled. For example, "3" becomes "300" and "2.5" becomes "250".
+                SignalConditionerCH1.Relay.DangerDelayTime = $"{Math.Round(double.Parse(dangerDelayInput) * 100)}";
 
                 // Channel 2 inputs are read and validated only when the unit can carry a second
                 // channel and that channel is enabled. Otherwise the CH2 strings stay empty.
@@ -130,9 +129,9 @@ namespace _5580_Signal_Conditioner.Views
 
                             // Times are sent with a placeholder 3rd decimal (they are actually times with 2 decimal places)
                             // so multiply by 100.
-                            SignalConditionerCH2.Relay.AlertDelayTime = $"{int.Parse(alertDelayInputCH2) * 100}";
+                            SignalConditionerCH2.Relay.AlertDelayTime = $"{Math.Round(double.Parse(alertDelayInputCH2) * 100)}";
                             // Uses the same hundredths scaling as CH1, so "2" becomes "200".
-                            SignalConditionerCH2.Relay.DangerDelayTime = $"{int.Parse(dangerDelayInputCH2) * 100}";
+                            SignalConditionerCH2.Relay.DangerDelayTime = $"{Math.Round(double.Parse(dangerDelayInputCH2) * 100)}";
                         }
                     }
                     catch (Exception error)
