@@ -68,9 +68,9 @@ namespace _5580_Signal_Conditioner.Views
         private static bool modelCh2FactorySet = false;
         public static bool MetricUnitsSet { get; set; } = false;
         /// <summary>
-        /// Read-only and always true, so it cannot be switched off at run time.
+        /// Set by SetTimer when a wait starts and cleared by OnTimedEvent when it times out.
         /// </summary>
-        private static readonly bool WaitFlag = true;
+        private static bool WaitFlag = true;
         private static string MCU_Reset_PWRD = "";
         private static bool MCU_Reset_Error = false;
         private static bool FW_Configuration_Mode = false;

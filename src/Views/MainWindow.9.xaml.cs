@@ -432,6 +432,8 @@ namespace _5580_Signal_Conditioner.Views
 
         private static void SetTimer(int milliseconds)
         {
+            // Each wait starts with the flag set, so an earlier time-out does not end it at once.
+            WaitFlag = true;
             // Create a timer with the given interval.
             aTimer = new System.Timers.Timer(milliseconds);
             // Hook up the Elapsed event for the timer. 
@@ -449,6 +451,7 @@ namespace _5580_Signal_Conditioner.Views
             aTimer.Stop();
             aTimer.Dispose();
             Console.WriteLine("The Elapsed event was raised at {0:HH:mm:ss.fff}", e.SignalTime);
+            WaitFlag = false;
         }
 
         void BtnStartTunning_Click(object sender, RoutedEventArgs e)
