@@ -330,9 +330,11 @@ namespace _5580_Signal_Conditioner.Views
             // ChannelConfiguration receives it with an "A" suffix.
             string fsChannel = (MetricUnitsSet) ? "302" : "102";
             string bandpass = (AccelModel.DeviceChannelID == _CH1) ? SignalConditionerCH1.HighPassID + SignalConditionerCH1.LowPassID : SignalConditionerCH2.HighPassID + SignalConditionerCH2.LowPassID;
+            // ChannelConfiguration takes the band in its dashed form, such as "0-0" or "1-4".
+            string bandpassRange = (AccelModel.DeviceChannelID == _CH1) ? SignalConditionerCH1.HighPassID + "-" + SignalConditionerCH1.LowPassID : SignalConditionerCH2.HighPassID + "-" + SignalConditionerCH2.LowPassID;
             // Like the impact model, only the CH1 string carries the ChannelID prefix.
             AccelModel.ModelPartF = (AccelModel.DeviceChannelID == _CH1) ? SignalConditionerCH1.ChannelID.ToString() + "2" + fsChannel + bandpass : "2" + fsChannel + bandpass;
-            bool validModel = AccelModel.ChannelConfiguration("2", fsChannel + "A", bandpass, "100A"); 
+            bool validModel = AccelModel.ChannelConfiguration("2", fsChannel + "A", bandpassRange, "100A"); 
             while (!validModel) { }
 
             try
@@ -446,8 +448,16 @@ namespace _5580_Signal_Conditioner.Views
             }
             else
             {
-                otherChannelEnabled = otherRadioButton.IsEnabled;
-                otherChannelChecked = otherRadioButton.IsChecked.GetValueOrDefault();
+                if (sigCond.Channel == _CH1)
+                {
+                    BtnImpactEnableCH2 = otherRadioButton.IsEnabled;
+                    BtnImpactEnableCH2IsChecked = otherRadioButton.IsChecked.GetValueOrDefault();
+                }
+                else if (sigCond.Channel == _CH2)
+                {
+                    BtnImpactEnableCH1 = otherRadioButton.IsEnabled;
+                    BtnImpactEnableCH1IsChecked = otherRadioButton.IsChecked.GetValueOrDefault();
+                }
 
                 otherRadioButton.IsEnabled = enable;
                 otherRadioButton.Foreground = enabledColor;

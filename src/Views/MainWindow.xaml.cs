@@ -84,11 +84,11 @@ namespace _5580_Signal_Conditioner.Views
         private bool directionShowMsgCh1 = false;
         private bool directionShowMsgCh2 = false;
 
-        readonly bool BtnImpactEnableCH2 = false;
-        readonly bool BtnImpactEnableCH2IsChecked = false;
+        bool BtnImpactEnableCH2 = false;
+        bool BtnImpactEnableCH2IsChecked = false;
 
-        readonly bool BtnImpactEnableCH1 = false;
-        readonly bool BtnImpactEnableCH1IsChecked = false;
+        bool BtnImpactEnableCH1 = false;
+        bool BtnImpactEnableCH1IsChecked = false;
 
         private readonly DBConnection DB = new DBConnection();
 
