@@ -202,7 +202,7 @@ namespace _5580_Signal_Conditioner.Unit
         /// <summary>
         /// A proximity input with a vibration probe is metric above code 20, and one with a
         /// position probe is metric above code 60. For other inputs only the first digit is
-        /// checked, and values above 1 count as metric.
+        /// checked: 3 and 7 are metric, 1 and 5 English.
         /// </summary>
         public bool IsMetricConfig()
         {
@@ -210,7 +210,7 @@ namespace _5580_Signal_Conditioner.Unit
                 ? HasVibrationProbe()
                     ? int.Parse(FullScaleID.Substring(0, 3)) > 20
                     :  HasPositionProbe() && int.Parse(FullScaleID.Substring(0, 3)) > 60
-                : int.Parse(FullScaleID.Substring(0, 1)) > 1;
+                : int.Parse(FullScaleID.Substring(0, 1)) == 3 || int.Parse(FullScaleID.Substring(0, 1)) == 7;
         }
 
         public string GetUnits()
