@@ -8,22 +8,9 @@ namespace _5580_Signal_Conditioner.Tests
     /// </summary>
     public class ConnectReplyTests
     {
-        private static void ResetFlags()
-        {
-            VersionManager.LegacyFirmware = true;
-            VersionManager.BackwardsCompatibility = false;
-            VersionManager.NotOkAlarmCompatible = false;
-            VersionManager.ImpactCompatible = false;
-            VersionManager.StartupDelayCompatible = false;
-            VersionManager.Power5485C = false;
-            VersionManager.RelaysTwoDecimalPlaces = false;
-            VersionManager.ReverseRotationCompatible = false;
-        }
-
         [Fact]
         public void CurrentFirmwareTurnsOnItsFeatures()
         {
-            ResetFlags();
             new VersionManager("2.6.74");
 
             Assert.False(VersionManager.LegacyFirmware);
@@ -39,13 +26,29 @@ namespace _5580_Signal_Conditioner.Tests
         [Fact]
         public void LegacyFirmwareKeepsFeaturesOff()
         {
-            ResetFlags();
             new VersionManager("2.0.4:12");
 
             Assert.True(VersionManager.BackwardsCompatibility);
             Assert.True(VersionManager.LegacyFirmware);
             Assert.False(VersionManager.NotOkAlarmCompatible);
             Assert.False(VersionManager.ImpactCompatible);
+        }
+
+        [Fact]
+        public void OlderUnitReadAfterCurrentOneHasItsFeaturesOff()
+        {
+            new VersionManager("2.6.74");
+            new VersionManager("2.6.64");
+
+            Assert.True(VersionManager.LegacyFirmware);
+            Assert.True(VersionManager.NotOkAlarmCompatible);
+            Assert.False(VersionManager.ImpactCompatible);
+            Assert.False(VersionManager.StartupDelayCompatible);
+            Assert.False(VersionManager.ReverseRotationCompatible);
+
+            new VersionManager("2.6.63");
+
+            Assert.False(VersionManager.NotOkAlarmCompatible);
         }
 
         [Fact]

@@ -5,8 +5,8 @@ namespace _5580_Signal_Conditioner.Utils
     public class VersionManager
     {
         /// <summary>
-        /// These flags are static and only ever set true by SetFlags (LegacyFirmware only cleared),
-        /// so one device's version carries over to the next.
+        /// These flags are static. SetFlags starts them from these defaults for each version, so
+        /// one device's version does not carry over to the next.
         /// </summary>
         public static bool LegacyFirmware { get; set; } = true;
         public static bool BackwardsCompatibility { get; set; } = false;
@@ -43,6 +43,14 @@ namespace _5580_Signal_Conditioner.Utils
 
         public void SetFlags()
         {
+            LegacyFirmware = true;
+            BackwardsCompatibility = false;
+            NotOkAlarmCompatible = false;
+            ImpactCompatible = false;
+            StartupDelayCompatible = false;
+            Power5485C = false;
+            RelaysTwoDecimalPlaces = false;
+            ReverseRotationCompatible = false;
             // Old versions set only this flag and return before any feature flag is considered.
             if(Hardware <= 2 && Major == 0 && Minor <= 4 && Build <= 53)
             {
