@@ -12,9 +12,9 @@ namespace _5580_Signal_Conditioner.Views
     {
         #region Home screen controls
         /// <summary>
-        /// Set as the window Content at the end of InitializeComponent. It holds the tab control
-        /// and the three footer texts. Every field in this class is null until InitializeComponent
-        /// has run.
+        /// Set as the content of the window's ScrollViewer at the end of InitializeComponent, so
+        /// the tall tabs scroll. It holds the tab control and the three footer texts. Every field
+        /// in this class is null until InitializeComponent has run.
         /// </summary>
         internal Grid mwBody;
         /// <summary>
@@ -443,7 +443,7 @@ namespace _5580_Signal_Conditioner.Views
             AddChildren(Product, LblSerialNoVal, LblFWVersionVal, LblHazardsVal);
 
             Channel1 = new Grid { Name = nameof(Channel1) };
-            Channel1ConfigurationLabel = new TextBlock { Name = nameof(Channel1ConfigurationLabel) };
+            Channel1ConfigurationLabel = new TextBlock { Name = nameof(Channel1ConfigurationLabel), Text = "Channel 1 Configuration" };
             Channel1HeaderHome = new TextBlock { Name = nameof(Channel1HeaderHome) };
             FilterBox1 = new TextBlock { Name = nameof(FilterBox1) };
             LblModelVal = new TextBlock { Name = nameof(LblModelVal) };
@@ -469,7 +469,7 @@ namespace _5580_Signal_Conditioner.Views
                 LblInputSignalTypeVal2, LblSensorOutputVal2, LblHighPassFilterVal2, LblFSRCH2, LblEventsVal2);
 
             Connection = new Grid { Name = nameof(Connection) };
-            EllipseIndicator = new Ellipse { Name = nameof(EllipseIndicator) };
+            EllipseIndicator = new Ellipse { Name = nameof(EllipseIndicator), Width = 16, Height = 16 };
             txtConnectionStatus = new TextBlock { Name = nameof(txtConnectionStatus) };
             AddChildren(Connection, EllipseIndicator, txtConnectionStatus);
 
@@ -508,7 +508,7 @@ namespace _5580_Signal_Conditioner.Views
             channelsIn = new TextBlock { Name = nameof(channelsIn) };
             ch2Enabled = new Grid { Name = nameof(ch2Enabled) };
             channelTwoEnabledText = new TextBlock { Name = nameof(channelTwoEnabledText) };
-            channel2EnabledBox = new Rectangle { Name = nameof(channel2EnabledBox) };
+            channel2EnabledBox = new Rectangle { Name = nameof(channel2EnabledBox), Width = 16, Height = 16 };
             AddChildren(ch2Enabled, channelTwoEnabledText, channel2EnabledBox);
             AddChildren(diffInput, channelsIn, ch2Enabled);
             AddChildren(statusGrid, diffInput);
@@ -531,7 +531,7 @@ namespace _5580_Signal_Conditioner.Views
             var relayPanel = new StackPanel();
             switchTab.Content = relayPanel;
 
-            Channel1ConfigLabelRelayTab = new TextBlock { Name = nameof(Channel1ConfigLabelRelayTab) };
+            Channel1ConfigLabelRelayTab = new TextBlock { Name = nameof(Channel1ConfigLabelRelayTab), Text = "Channel 1 Configuration" };
             channel1Alert = new TextBlock { Name = nameof(channel1Alert) };
             channel1AlertUnder = new TextBlock { Name = nameof(channel1AlertUnder) };
             ch1ADelayVal = new TextBlock { Name = nameof(ch1ADelayVal) };
@@ -543,7 +543,7 @@ namespace _5580_Signal_Conditioner.Views
             ch1FailSafeVal = new TextBlock { Name = nameof(ch1FailSafeVal) };
             ch1InputType = new TextBlock { Name = nameof(ch1InputType) };
             ch1FSR = new TextBlock { Name = nameof(ch1FSR) };
-            Channel2ConfigLabelRelayTab = new TextBlock { Name = nameof(Channel2ConfigLabelRelayTab) };
+            Channel2ConfigLabelRelayTab = new TextBlock { Name = nameof(Channel2ConfigLabelRelayTab), Text = "Channel 2 Configuration" };
             channel2Alert = new TextBlock { Name = nameof(channel2Alert) };
             channel2AlertUnder = new TextBlock { Name = nameof(channel2AlertUnder) };
             ch2ADelayVal = new TextBlock { Name = nameof(ch2ADelayVal) };
@@ -559,9 +559,9 @@ namespace _5580_Signal_Conditioner.Views
             notOkText = new TextBlock { Name = nameof(notOkText) };
             notOkViewbox = new Viewbox { Name = nameof(notOkViewbox), Child = notOkText };
 
-            relayScreenTitle = new TextBlock { Name = nameof(relayScreenTitle) };
-            overText = new TextBlock { Name = nameof(overText) };
-            underText = new TextBlock { Name = nameof(underText) };
+            relayScreenTitle = new TextBlock { Name = nameof(relayScreenTitle), Text = "Relay Settings" };
+            overText = new TextBlock { Name = nameof(overText), Text = "Over" };
+            underText = new TextBlock { Name = nameof(underText), Text = "Under" };
             toolTipLatch = new Image { Name = nameof(toolTipLatch) };
             toolTipSens = new Image { Name = nameof(toolTipSens) };
             FSRTitle = new TextBlock { Name = nameof(FSRTitle) };
@@ -573,7 +573,7 @@ namespace _5580_Signal_Conditioner.Views
             RelayBorder = new Border { Name = nameof(RelayBorder), Child = relayTitleGrid };
 
             // Channel 1 alert settings
-            channel1AText = new TextBlock { Name = nameof(channel1AText) };
+            channel1AText = new TextBlock { Name = nameof(channel1AText), Text = "Channel 1 Alert" };
             ch1ARodDropText = new TextBlock { Name = nameof(ch1ARodDropText) };
             ch1ARRText = new TextBlock { Name = nameof(ch1ARRText) };
             ch1AlertLevelTbx = new TextBox { Name = nameof(ch1AlertLevelTbx) };
@@ -587,7 +587,7 @@ namespace _5580_Signal_Conditioner.Views
             ch1AlertTimeDelay = new TextBox { Name = nameof(ch1AlertTimeDelay) };
             ch1AlertTimeDelay.PreviewKeyDown += TextBox_PreviewKeyDown;
             ch1AlertTimeDelay.PreviewTextInput += NumericInputPreview;
-            channel1AsecText = new TextBlock { Name = nameof(channel1AsecText) };
+            channel1AsecText = new TextBlock { Name = nameof(channel1AsecText), Text = "sec" };
             ch1AlertLatch = new CheckBox { Name = nameof(ch1AlertLatch), Content = "Latch" };
             ch1AlertLatch.Click += Ch1AlertLatch_Click;
             ch1AlertSensNotOk = new CheckBox { Name = nameof(ch1AlertSensNotOk), Content = "Sensor Not OK" };
@@ -597,7 +597,7 @@ namespace _5580_Signal_Conditioner.Views
             ch1AlertFSRViewbox = new Viewbox { Name = nameof(ch1AlertFSRViewbox), Child = ch1AlertFSRNotOk };
 
             // Channel 1 danger settings
-            channel1DText = new TextBlock { Name = nameof(channel1DText) };
+            channel1DText = new TextBlock { Name = nameof(channel1DText), Text = "Channel 1 Danger" };
             ch1DRodDropText = new TextBlock { Name = nameof(ch1DRodDropText) };
             ch1DRRText = new TextBlock { Name = nameof(ch1DRRText) };
             ch1DangerLevelTbx = new TextBox { Name = nameof(ch1DangerLevelTbx) };
@@ -611,7 +611,7 @@ namespace _5580_Signal_Conditioner.Views
             ch1DangerTimeDelay = new TextBox { Name = nameof(ch1DangerTimeDelay) };
             ch1DangerTimeDelay.PreviewKeyDown += TextBox_PreviewKeyDown;
             ch1DangerTimeDelay.PreviewTextInput += NumericInputPreview;
-            channel1DsecText = new TextBlock { Name = nameof(channel1DsecText) };
+            channel1DsecText = new TextBlock { Name = nameof(channel1DsecText), Text = "sec" };
             ch1DangerLatch = new CheckBox { Name = nameof(ch1DangerLatch), Content = "Latch" };
             ch1DangerLatch.Click += Ch1DangerLatch_Click;
             ch1DangerSensNotOk = new CheckBox { Name = nameof(ch1DangerSensNotOk), Content = "Sensor Not OK" };
@@ -621,7 +621,7 @@ namespace _5580_Signal_Conditioner.Views
             ch1DangerFSRViewbox = new Viewbox { Name = nameof(ch1DangerFSRViewbox), Child = ch1DangerFSRNotOk };
 
             // Channel 2 alert settings
-            channel2AText = new TextBlock { Name = nameof(channel2AText) };
+            channel2AText = new TextBlock { Name = nameof(channel2AText), Text = "Channel 2 Alert" };
             ch2ARodDropText = new TextBlock { Name = nameof(ch2ARodDropText) };
             ch2ARRText = new TextBlock { Name = nameof(ch2ARRText) };
             ch2AlertLevelTbx = new TextBox { Name = nameof(ch2AlertLevelTbx) };
@@ -635,7 +635,7 @@ namespace _5580_Signal_Conditioner.Views
             ch2AlertTimeDelay = new TextBox { Name = nameof(ch2AlertTimeDelay) };
             ch2AlertTimeDelay.PreviewKeyDown += TextBox_PreviewKeyDown;
             ch2AlertTimeDelay.PreviewTextInput += NumericInputPreview;
-            channel2AsecText = new TextBlock { Name = nameof(channel2AsecText) };
+            channel2AsecText = new TextBlock { Name = nameof(channel2AsecText), Text = "sec" };
             ch2AlertLatch = new CheckBox { Name = nameof(ch2AlertLatch), Content = "Latch" };
             ch2AlertLatch.Click += Ch2AlertLatch_Click;
             ch2AlertSensNotOk = new CheckBox { Name = nameof(ch2AlertSensNotOk), Content = "Sensor Not OK" };
@@ -645,7 +645,7 @@ namespace _5580_Signal_Conditioner.Views
             ch2AlertFSRViewbox = new Viewbox { Name = nameof(ch2AlertFSRViewbox), Child = ch2AlertFSRNotOk };
 
             // Channel 2 danger settings
-            channel2DText = new TextBlock { Name = nameof(channel2DText) };
+            channel2DText = new TextBlock { Name = nameof(channel2DText), Text = "Channel 2 Danger" };
             ch2DRodDropText = new TextBlock { Name = nameof(ch2DRodDropText) };
             ch2DRRText = new TextBlock { Name = nameof(ch2DRRText) };
             ch2DangerLevelTbx = new TextBox { Name = nameof(ch2DangerLevelTbx) };
@@ -659,7 +659,7 @@ namespace _5580_Signal_Conditioner.Views
             ch2DangerTimeDelay = new TextBox { Name = nameof(ch2DangerTimeDelay) };
             ch2DangerTimeDelay.PreviewKeyDown += TextBox_PreviewKeyDown;
             ch2DangerTimeDelay.PreviewTextInput += NumericInputPreview;
-            channel2DsecText = new TextBlock { Name = nameof(channel2DsecText) };
+            channel2DsecText = new TextBlock { Name = nameof(channel2DsecText), Text = "sec" };
             ch2DangerLatch = new CheckBox { Name = nameof(ch2DangerLatch), Content = "Latch" };
             ch2DangerLatch.Click += Ch2DangerLatch_Click;
             ch2DangerSensNotOk = new CheckBox { Name = nameof(ch2DangerSensNotOk), Content = "Sensor Not OK" };
@@ -709,31 +709,31 @@ namespace _5580_Signal_Conditioner.Views
             var rodDropPanel = new StackPanel();
             rodDropTab.Content = rodDropPanel;
 
-            ch1RPminLabel = new TextBlock { Name = nameof(ch1RPminLabel) };
+            ch1RPminLabel = new TextBlock { Name = nameof(ch1RPminLabel), Text = "RP Min" };
             ch1RPminVal = new TextBlock { Name = nameof(ch1RPminVal) };
-            ch1RPzeroLabel = new TextBlock { Name = nameof(ch1RPzeroLabel) };
+            ch1RPzeroLabel = new TextBlock { Name = nameof(ch1RPzeroLabel), Text = "RP Zero" };
             ch1RPzeroVal = new TextBlock { Name = nameof(ch1RPzeroVal) };
-            ch1RPmaxLabel = new TextBlock { Name = nameof(ch1RPmaxLabel) };
+            ch1RPmaxLabel = new TextBlock { Name = nameof(ch1RPmaxLabel), Text = "RP Max" };
             ch1RPmaxVal = new TextBlock { Name = nameof(ch1RPmaxVal) };
-            ch2RPminLabel = new TextBlock { Name = nameof(ch2RPminLabel) };
+            ch2RPminLabel = new TextBlock { Name = nameof(ch2RPminLabel), Text = "RP Min" };
             ch2RPminVal = new TextBlock { Name = nameof(ch2RPminVal) };
-            ch2RPzeroLabel = new TextBlock { Name = nameof(ch2RPzeroLabel) };
+            ch2RPzeroLabel = new TextBlock { Name = nameof(ch2RPzeroLabel), Text = "RP Zero" };
             ch2RPzeroVal = new TextBlock { Name = nameof(ch2RPzeroVal) };
-            ch2RPmaxLabel = new TextBlock { Name = nameof(ch2RPmaxLabel) };
+            ch2RPmaxLabel = new TextBlock { Name = nameof(ch2RPmaxLabel), Text = "RP Max" };
             ch2RPmaxVal = new TextBlock { Name = nameof(ch2RPmaxVal) };
 
-            RodDropChannel1Label = new TextBlock { Name = nameof(RodDropChannel1Label) };
-            ch1L1label = new TextBlock { Name = nameof(ch1L1label) };
+            RodDropChannel1Label = new TextBlock { Name = nameof(RodDropChannel1Label), Text = "Channel 1" };
+            ch1L1label = new TextBlock { Name = nameof(ch1L1label), Text = "L1" };
             ch1L1InputTB = new TextBox { Name = nameof(ch1L1InputTB) };
             ch1L1InputTB.PreviewKeyDown += TextBox_PreviewKeyDown;
             ch1L1InputTB.PreviewTextInput += TextBox_PreviewTextInput;
             ch1L1units = new TextBlock { Name = nameof(ch1L1units) };
-            ch1L2label = new TextBlock { Name = nameof(ch1L2label) };
+            ch1L2label = new TextBlock { Name = nameof(ch1L2label), Text = "L2" };
             ch1L2InputTB = new TextBox { Name = nameof(ch1L2InputTB) };
             ch1L2InputTB.PreviewKeyDown += TextBox_PreviewKeyDown;
             ch1L2InputTB.PreviewTextInput += TextBox_PreviewTextInput;
             ch1L2units = new TextBlock { Name = nameof(ch1L2units) };
-            ch1RPlabel = new TextBlock { Name = nameof(ch1RPlabel) };
+            ch1RPlabel = new TextBlock { Name = nameof(ch1RPlabel), Text = "RP" };
             ch1RPInputTB = new TextBox { Name = nameof(ch1RPInputTB) };
             ch1RPInputTB.PreviewKeyDown += TextBox_PreviewKeyDown;
             ch1RPInputTB.PreviewTextInput += TextBox_PreviewTextInput;
@@ -743,22 +743,22 @@ namespace _5580_Signal_Conditioner.Views
             radioBtnCh1RD.Click += RodDropEnableCH1_Checked;
             updatech1 = new Button { Name = nameof(updatech1), Content = "Update" };
             updatech1.Click += RodDropUpdateCH1_Click;
-            ch1RDlabel = new TextBlock { Name = nameof(ch1RDlabel) };
+            ch1RDlabel = new TextBlock { Name = nameof(ch1RDlabel), Text = "RD" };
             calculatedCh1RD = new TextBlock { Name = nameof(calculatedCh1RD) };
             ch1RDunits = new TextBlock { Name = nameof(ch1RDunits) };
 
-            RodDropChannel2Label = new TextBlock { Name = nameof(RodDropChannel2Label) };
-            ch2L1label = new TextBlock { Name = nameof(ch2L1label) };
+            RodDropChannel2Label = new TextBlock { Name = nameof(RodDropChannel2Label), Text = "Channel 2" };
+            ch2L1label = new TextBlock { Name = nameof(ch2L1label), Text = "L1" };
             ch2L1InputTB = new TextBox { Name = nameof(ch2L1InputTB) };
             ch2L1InputTB.PreviewKeyDown += TextBox_PreviewKeyDown;
             ch2L1InputTB.PreviewTextInput += TextBox_PreviewTextInput;
             ch2L1units = new TextBlock { Name = nameof(ch2L1units) };
-            ch2L2label = new TextBlock { Name = nameof(ch2L2label) };
+            ch2L2label = new TextBlock { Name = nameof(ch2L2label), Text = "L2" };
             ch2L2InputTB = new TextBox { Name = nameof(ch2L2InputTB) };
             ch2L2InputTB.PreviewKeyDown += TextBox_PreviewKeyDown;
             ch2L2InputTB.PreviewTextInput += TextBox_PreviewTextInput;
             ch2L2units = new TextBlock { Name = nameof(ch2L2units) };
-            ch2RPlabel = new TextBlock { Name = nameof(ch2RPlabel) };
+            ch2RPlabel = new TextBlock { Name = nameof(ch2RPlabel), Text = "RP" };
             ch2RPInputTB = new TextBox { Name = nameof(ch2RPInputTB) };
             ch2RPInputTB.PreviewKeyDown += TextBox_PreviewKeyDown;
             ch2RPInputTB.PreviewTextInput += TextBox_PreviewTextInput;
@@ -768,7 +768,7 @@ namespace _5580_Signal_Conditioner.Views
             radioBtnCh2RD.Click += RodDropEnabledCH2_Checked;
             updatech2 = new Button { Name = nameof(updatech2), Content = "Update" };
             updatech2.Click += RodDropUpdateCH2_Click;
-            ch2RDlabel = new TextBlock { Name = nameof(ch2RDlabel) };
+            ch2RDlabel = new TextBlock { Name = nameof(ch2RDlabel), Text = "RD" };
             calculatedCh2RD = new TextBlock { Name = nameof(calculatedCh2RD) };
             ch2RDunits = new TextBlock { Name = nameof(ch2RDunits) };
 
@@ -787,13 +787,13 @@ namespace _5580_Signal_Conditioner.Views
             advancedSettings.Content = advancedPanel;
 
             ch1DirectionBox = new Grid { Name = nameof(ch1DirectionBox) };
-            directionCH1Text = new TextBlock { Name = nameof(directionCH1Text) };
+            directionCH1Text = new TextBlock { Name = nameof(directionCH1Text), Text = "Channel 1 Direction" };
             direction4_20CH1 = new ComboBox { Name = nameof(direction4_20CH1) };
             direction4_20CH1.SelectionChanged += Direction4_20_CH1SelectionChanged;
             AddChildren(ch1DirectionBox, directionCH1Text, direction4_20CH1);
 
             ch2DirectionBox = new Grid { Name = nameof(ch2DirectionBox) };
-            directionCH2Text = new TextBlock { Name = nameof(directionCH2Text) };
+            directionCH2Text = new TextBlock { Name = nameof(directionCH2Text), Text = "Channel 2 Direction" };
             direction4_20CH2 = new ComboBox { Name = nameof(direction4_20CH2) };
             direction4_20CH2.SelectionChanged += Direction4_20_CH2SelectionChanged;
             AddChildren(ch2DirectionBox, directionCH2Text, direction4_20CH2);
@@ -802,11 +802,11 @@ namespace _5580_Signal_Conditioner.Views
             btnSendSettings.Click += BtnSendSettings_Click;
 
             SA6350Fix = new Grid { Name = nameof(SA6350Fix) };
-            advancedSettingsSA6350Text = new TextBlock { Name = nameof(advancedSettingsSA6350Text) };
+            advancedSettingsSA6350Text = new TextBlock { Name = nameof(advancedSettingsSA6350Text), Text = "Advanced Settings" };
             snTunningText = new TextBlock { Name = nameof(snTunningText) };
 
             TunningGrid1 = new Grid { Name = nameof(TunningGrid1) };
-            ch1ScaleText = new TextBlock { Name = nameof(ch1ScaleText) };
+            ch1ScaleText = new TextBlock { Name = nameof(ch1ScaleText), Text = "Channel 1 Scale" };
             ch1ScaleTunningText = new TextBlock { Name = nameof(ch1ScaleTunningText) };
             Ch1ScaleInfo = new TextBox { Name = nameof(Ch1ScaleInfo) };
             ch1ScaleInputText = new TextBox { Name = nameof(ch1ScaleInputText) };
@@ -818,7 +818,7 @@ namespace _5580_Signal_Conditioner.Views
             RecordScaleValuesMsg = new Grid { Name = nameof(RecordScaleValuesMsg) };
 
             TunningGrid2 = new Grid { Name = nameof(TunningGrid2) };
-            ch2ScaleText = new TextBlock { Name = nameof(ch2ScaleText) };
+            ch2ScaleText = new TextBlock { Name = nameof(ch2ScaleText), Text = "Channel 2 Scale" };
             ch2ScaleTunningText = new TextBlock { Name = nameof(ch2ScaleTunningText) };
             Ch2ScaleInfo = new TextBox { Name = nameof(Ch2ScaleInfo) };
             ch2ScaleInputText = new TextBox { Name = nameof(ch2ScaleInputText) };
@@ -827,7 +827,7 @@ namespace _5580_Signal_Conditioner.Views
             AddChildren(TunningGrid2, ch2ScaleText, ch2ScaleTunningText, Ch2ScaleInfo, ch2ScaleInputText, btnCh2SetSCale);
             TunningBorder2 = new Border { Name = nameof(TunningBorder2), Child = TunningGrid2 };
 
-            BtnStartTunningText = new TextBlock { Name = nameof(BtnStartTunningText) };
+            BtnStartTunningText = new TextBlock { Name = nameof(BtnStartTunningText), Text = "Start Tunning" };
             BtnStartTunning = new Button { Name = nameof(BtnStartTunning), Content = BtnStartTunningText };
             BtnStartTunning.Click += BtnStartTunning_Click;
             BtnTunningConnectText = new TextBlock { Name = nameof(BtnTunningConnectText), Text = "Connect" };
@@ -846,34 +846,34 @@ namespace _5580_Signal_Conditioner.Views
             impactTab.Content = impactPanel;
 
             toolTipImpactCH1 = new Image { Name = nameof(toolTipImpactCH1) };
-            ImpactChannel1Label = new TextBlock { Name = nameof(ImpactChannel1Label) };
-            actualThresholdLabelCH1 = new TextBlock { Name = nameof(actualThresholdLabelCH1) };
+            ImpactChannel1Label = new TextBlock { Name = nameof(ImpactChannel1Label), Text = "Channel 1" };
+            actualThresholdLabelCH1 = new TextBlock { Name = nameof(actualThresholdLabelCH1), Text = "Actual Threshold" };
             actualPkValueCH1 = new TextBox { Name = nameof(actualPkValueCH1) };
             actualThresholdUnitsCH1 = new TextBlock { Name = nameof(actualThresholdUnitsCH1) };
             btnGetPkCH1 = new Button { Name = nameof(btnGetPkCH1), Content = "Get Peak" };
             btnGetPkCH1.Click += GetImpactPeakCH1_Click;
-            thresholdInputLabelCH1 = new TextBlock { Name = nameof(thresholdInputLabelCH1) };
+            thresholdInputLabelCH1 = new TextBlock { Name = nameof(thresholdInputLabelCH1), Text = "Threshold" };
             thresholdInputTextCH1 = new TextBox { Name = nameof(thresholdInputTextCH1) };
             thresholdInputTextCH1.PreviewTextInput += NumericInputPreview;
             thresholdInputTextCH1.TextChanged += ThresholdInputTextCH1_TextChanged;
             thresholdInputUnitsCH1 = new TextBlock { Name = nameof(thresholdInputUnitsCH1) };
-            rpmLabelCH1 = new TextBlock { Name = nameof(rpmLabelCH1) };
+            rpmLabelCH1 = new TextBlock { Name = nameof(rpmLabelCH1), Text = "RPM" };
             rpmInputTextCH1 = new TextBox { Name = nameof(rpmInputTextCH1) };
             rpmInputTextCH1.PreviewTextInput += NumericInputPreview;
             rpmInputTextCH1.TextChanged += RPMInputTextCH1_TextChanged;
             rpmCH1 = new TextBlock { Name = nameof(rpmCH1) };
             iradioBtnCH1 = new RadioButton { Name = nameof(iradioBtnCH1) };
             iradioBtnCH1.Click += BtnImpactEnableCH1_Click;
-            currentValuesLabelCH1 = new TextBlock { Name = nameof(currentValuesLabelCH1) };
-            currentThresholdLabelCH1 = new TextBlock { Name = nameof(currentThresholdLabelCH1) };
+            currentValuesLabelCH1 = new TextBlock { Name = nameof(currentValuesLabelCH1), Text = "Current Values" };
+            currentThresholdLabelCH1 = new TextBlock { Name = nameof(currentThresholdLabelCH1), Text = "Current Threshold" };
             toolTipCurrentThresholdCH1 = new Image { Name = nameof(toolTipCurrentThresholdCH1) };
             currentThresholdCH1 = new TextBox { Name = nameof(currentThresholdCH1) };
             currentThresholdUnitsCH1 = new TextBlock { Name = nameof(currentThresholdUnitsCH1) };
-            cycleTimeLabelCH1 = new TextBlock { Name = nameof(cycleTimeLabelCH1) };
+            cycleTimeLabelCH1 = new TextBlock { Name = nameof(cycleTimeLabelCH1), Text = "Cycle Time" };
             toolTipImpactCycleTimeCH1 = new Image { Name = nameof(toolTipImpactCycleTimeCH1) };
             cycleTimeCH1 = new TextBox { Name = nameof(cycleTimeCH1) };
             cycleTimeUnitsCH1 = new TextBlock { Name = nameof(cycleTimeUnitsCH1) };
-            resetTimeLabelCH1 = new TextBlock { Name = nameof(resetTimeLabelCH1) };
+            resetTimeLabelCH1 = new TextBlock { Name = nameof(resetTimeLabelCH1), Text = "Reset Time" };
             toolTipImpactResetTimeCH1 = new Image { Name = nameof(toolTipImpactResetTimeCH1) };
             resetTimeCH1 = new TextBox { Name = nameof(resetTimeCH1) };
             resetTimeUnitsCH1 = new TextBlock { Name = nameof(resetTimeUnitsCH1) };
@@ -891,34 +891,34 @@ namespace _5580_Signal_Conditioner.Views
             ImpactBorder1 = new Border { Name = nameof(ImpactBorder1), Child = impactGrid1 };
 
             toolTipImpactCH2 = new Image { Name = nameof(toolTipImpactCH2) };
-            ImpactChannel2Label = new TextBlock { Name = nameof(ImpactChannel2Label) };
-            actualThresholdLabelCH2 = new TextBlock { Name = nameof(actualThresholdLabelCH2) };
+            ImpactChannel2Label = new TextBlock { Name = nameof(ImpactChannel2Label), Text = "Channel 2" };
+            actualThresholdLabelCH2 = new TextBlock { Name = nameof(actualThresholdLabelCH2), Text = "Actual Threshold" };
             actualPkValueCH2 = new TextBox { Name = nameof(actualPkValueCH2) };
             actualThresholdUnitsCH2 = new TextBlock { Name = nameof(actualThresholdUnitsCH2) };
             btnGetPkCH2 = new Button { Name = nameof(btnGetPkCH2), Content = "Get Peak" };
             btnGetPkCH2.Click += GetImpactPeakCH2_Click;
-            thresholdInputLabelCH2 = new TextBlock { Name = nameof(thresholdInputLabelCH2) };
+            thresholdInputLabelCH2 = new TextBlock { Name = nameof(thresholdInputLabelCH2), Text = "Threshold" };
             thresholdInputTextCH2 = new TextBox { Name = nameof(thresholdInputTextCH2) };
             thresholdInputTextCH2.PreviewTextInput += NumericInputPreview;
             thresholdInputTextCH2.TextChanged += ThresholdInputTextCH2_TextChanged;
             thresholdInputUnitsCH2 = new TextBlock { Name = nameof(thresholdInputUnitsCH2) };
-            rpmLabelCH2 = new TextBlock { Name = nameof(rpmLabelCH2) };
+            rpmLabelCH2 = new TextBlock { Name = nameof(rpmLabelCH2), Text = "RPM" };
             rpmInputTextCH2 = new TextBox { Name = nameof(rpmInputTextCH2) };
             rpmInputTextCH2.PreviewTextInput += NumericInputPreview;
             rpmInputTextCH2.TextChanged += RPMInputTextCH2_TextChanged;
             rpmCH2 = new TextBlock { Name = nameof(rpmCH2) };
             iradioBtnCH2 = new RadioButton { Name = nameof(iradioBtnCH2) };
             iradioBtnCH2.Click += BtnImpactEnableCH2_Click;
-            currentValuesLabelCH2 = new TextBlock { Name = nameof(currentValuesLabelCH2) };
-            currentThresholdLabelCH2 = new TextBlock { Name = nameof(currentThresholdLabelCH2) };
+            currentValuesLabelCH2 = new TextBlock { Name = nameof(currentValuesLabelCH2), Text = "Current Values" };
+            currentThresholdLabelCH2 = new TextBlock { Name = nameof(currentThresholdLabelCH2), Text = "Current Threshold" };
             toolTipCurrentThresholdCH2 = new Image { Name = nameof(toolTipCurrentThresholdCH2) };
             currentThresholdCH2 = new TextBox { Name = nameof(currentThresholdCH2) };
             currentThresholdUnitsCH2 = new TextBlock { Name = nameof(currentThresholdUnitsCH2) };
-            cycleTimeLabelCH2 = new TextBlock { Name = nameof(cycleTimeLabelCH2) };
+            cycleTimeLabelCH2 = new TextBlock { Name = nameof(cycleTimeLabelCH2), Text = "Cycle Time" };
             toolTipImpactCycleTimeCH2 = new Image { Name = nameof(toolTipImpactCycleTimeCH2) };
             cycleTimeCH2 = new TextBox { Name = nameof(cycleTimeCH2) };
             cycleTimeUnitsCH2 = new TextBlock { Name = nameof(cycleTimeUnitsCH2) };
-            resetTimeLabelCH2 = new TextBlock { Name = nameof(resetTimeLabelCH2) };
+            resetTimeLabelCH2 = new TextBlock { Name = nameof(resetTimeLabelCH2), Text = "Reset Time" };
             toolTipImpactResetTimeCH2 = new Image { Name = nameof(toolTipImpactResetTimeCH2) };
             resetTimeCH2 = new TextBox { Name = nameof(resetTimeCH2) };
             resetTimeUnitsCH2 = new TextBlock { Name = nameof(resetTimeUnitsCH2) };
@@ -950,14 +950,14 @@ namespace _5580_Signal_Conditioner.Views
             toolTipRR = new Image { Name = nameof(toolTipRR) };
 
             rrDirectionBox = new Grid { Name = nameof(rrDirectionBox) };
-            rrDirectionText = new TextBlock { Name = nameof(rrDirectionText) };
+            rrDirectionText = new TextBlock { Name = nameof(rrDirectionText), Text = "Direction" };
             rrDirectionSelect = new ComboBox { Name = nameof(rrDirectionSelect), ItemsSource = new[] { "CW", "CCW" } };
             rrCWText = new TextBlock { Name = nameof(rrCWText) };
             rrCCWText = new TextBlock { Name = nameof(rrCCWText) };
             AddChildren(rrDirectionBox, rrDirectionText, rrDirectionSelect, rrCWText, rrCCWText);
 
             rrProbeAngleBox = new Grid { Name = nameof(rrProbeAngleBox) };
-            rrProbeAngleText = new TextBlock { Name = nameof(rrProbeAngleText) };
+            rrProbeAngleText = new TextBlock { Name = nameof(rrProbeAngleText), Text = "Probe Angle" };
             rrProbeAngleSliderText = new TextBlock { Name = nameof(rrProbeAngleSliderText) };
             rrProbeAngleSlider = new Slider { Name = nameof(rrProbeAngleSlider) };
             rrProbeAngleTextNote = new TextBlock { Name = nameof(rrProbeAngleTextNote) };
@@ -987,7 +987,7 @@ namespace _5580_Signal_Conditioner.Views
             txtSWVersion = new TextBlock { Name = nameof(txtSWVersion) };
 
             AddChildren(mwBody, tabs, LblSIL, txtDBVersion, txtSWVersion);
-            Content = mwBody;
+            Content = new ScrollViewer { Content = mwBody, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
         }
 
         /// <summary>

@@ -129,7 +129,6 @@ namespace _5580_Signal_Conditioner.Views
             setUIVisibility(
                     System.Windows.Visibility.Hidden,
                     relayProgressBar, Channel2, Channel1HeaderHome, Channel2HeaderHome, BtnTunningConnect,
-                    SA6350Fix,
                     statusGrid);
 
             ProgressGrid.Visibility = System.Windows.Visibility.Hidden;
