@@ -329,9 +329,10 @@ namespace _5580_Signal_Conditioner.Views
             // Metric units select range "302" and imperial units select "102".
             // ChannelConfiguration receives it with an "A" suffix.
             string fsChannel = (MetricUnitsSet) ? "302" : "102";
-            string bandpass = (AccelModel.DeviceChannelID == _CH1) ? SignalConditionerCH1.HighPassID + SignalConditionerCH1.LowPassID : SignalConditionerCH2.HighPassID + SignalConditionerCH2.LowPassID;
+            NormevexUnit accelUnit = (AccelModel.DeviceChannelID == _CH1) ? SignalConditionerCH1 : SignalConditionerCH2;
+            string bandpass = accelUnit.HighPassID + accelUnit.LowPassID;
             // ChannelConfiguration takes the band in its dashed form, such as "0-0" or "1-4".
-            string bandpassRange = (AccelModel.DeviceChannelID == _CH1) ? SignalConditionerCH1.HighPassID + "-" + SignalConditionerCH1.LowPassID : SignalConditionerCH2.HighPassID + "-" + SignalConditionerCH2.LowPassID;
+            string bandpassRange = accelUnit.HighPassID + "-" + accelUnit.LowPassID;
             // Like the impact model, only the CH1 string carries the ChannelID prefix.
             AccelModel.ModelPartF = (AccelModel.DeviceChannelID == _CH1) ? SignalConditionerCH1.ChannelID.ToString() + "2" + fsChannel + bandpass : "2" + fsChannel + bandpass;
             bool validModel = AccelModel.ChannelConfiguration("2", fsChannel + "A", bandpassRange, "100A"); 
