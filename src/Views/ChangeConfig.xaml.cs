@@ -482,6 +482,7 @@ namespace _5580_Signal_Conditioner.Views
             AccessKeyEnableBtn.Visibility = Visibility.Hidden;
             EnableBtn.Visibility = Visibility.Visible;
             EnableBtn.Content = "Disable Channel " + MainWindow.Get_ChannelDisplayedNumeral("ch2");
+            Ch2EnableMode = 1;
         }
 
         # region Channel 1 methods
@@ -1022,14 +1023,13 @@ namespace _5580_Signal_Conditioner.Views
             // choice. For a code PopulatePulsesRange does not handle, maxCount is 0, the loop does
             // not run and PulseIndexCH1 keeps its earlier value.
             var maxCount = PopulatePulsesRange(SignalConditionerCH1.FullScaleID);
-            for (var i = 0; i < maxCount; i++)
+            for (var i = 1; i <= maxCount; i++)
             {
                 if (int.Parse(SignalConditionerCH1.PulseID) == int.Parse(GGitems[i].Value))
                 {
-                    // GGitems[i] is looked up in the full list, but the combo shows
-                    // GGitems.GetRange(1, maxCount), which starts one entry later. So full-list
-                    // position i is combo index i - 1. A match at GGitems[5] selects combo index
-                    // 4; a match at GGitems[0] gives -1, which leaves the combo with no selection.
+                    // The combo shows GGitems.GetRange(1, maxCount), entries 1 to maxCount of the
+                    // full list, which is what this loop searches. So full-list position i is
+                    // combo index i - 1: a match at GGitems[5] selects combo index 4.
                     PulseIndexCH1 = i - 1;
                     break;
                 }
@@ -1193,7 +1193,7 @@ namespace _5580_Signal_Conditioner.Views
             GGitems = DataSettings.GetPulsesPerRevList(inputType);
             cbEventsRev2.ItemsSource = GGitems;
             var maxCount = PopulatePulsesRange2(SignalConditionerCH2.FullScaleID);
-            for (var i = 0; i < maxCount; i++)
+            for (var i = 1; i <= maxCount; i++)
             {
                 if (int.Parse(SignalConditionerCH2.PulseID) == int.Parse(GGitems[i].Value))
                 {
@@ -1400,7 +1400,7 @@ namespace _5580_Signal_Conditioner.Views
             }
             else
             {
-                cbFilterRange2.SelectedIndex = cbFilterRange1.SelectedIndex;
+                cbFilterRange2.SelectedValue = cbFilterRange1.SelectedValue;
 
             }
             cbSensorOutput2.SelectedIndex = cbSensorOutput1.SelectedIndex;
@@ -2795,7 +2795,8 @@ namespace _5580_Signal_Conditioner.Views
                     // Ch2EnableMode cycles 2, 1, 0. From 2, a click gives 1 and enables channel 2.
                     // From 1, a click gives 0, which disables channel 2 and resets to 2. The
                     // property is static, so its value carries over to the next window; the
-                    // constructor sets 2 only when channel 2 is disabled.
+                    // constructor sets 2 when channel 2 is disabled, and SecondChannelEnabled
+                    // sets 1 whenever channel 2 is shown as enabled.
                     Ch2EnableMode--;
                     SetEnableInput();
                 }
