@@ -1906,18 +1906,20 @@ namespace _5580_Signal_Conditioner.Unit
                         getList2 = getList.FindAll(x => x.Description2.Contains("Metric"));
                     }
 
-                    // The input 1 table is stored as blocks of eight in each unit system: the
-                    // 1xx/3xx codes first, then the 5xx/7xx codes. A fullscaleID above 500 keeps
-                    // the second block, for example 502 gives items 8–15. Below 500 keeps the
-                    // first block, for example 102 gives items 0–7. Exactly 500 keeps all sixteen.
-                    // GetRange throws if the filtered list has fewer entries than these offsets.
+                    // The input 1 table is stored as two blocks in each unit system, eight
+                    // English or six metric codes each: the 1xx/3xx codes first, then the 5xx/7xx
+                    // codes. A fullscaleID above 500 keeps the second block, for example 502 gives
+                    // English items 8–15 and 702 metric items 6–11. Below 500 keeps the first
+                    // block. Exactly 500 keeps both. GetRange throws if the filtered list has
+                    // fewer entries than these offsets.
+                    var blockSize = metricUnits ? 6 : 8;
                     if (inputID == "1" && int.Parse(fullscaleID) > 500)
                     {
-                        getList2 = getList2.GetRange(8, 8);
+                        getList2 = getList2.GetRange(blockSize, blockSize);
                     }
                     else if (inputID == "1" && int.Parse(fullscaleID) < 500)
                     {
-                        getList2 = getList2.GetRange(0, 8);
+                        getList2 = getList2.GetRange(0, blockSize);
                     }
                     getList = getList2;
                 }
