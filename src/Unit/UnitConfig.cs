@@ -250,6 +250,7 @@ namespace _5580_Signal_Conditioner.Unit
                         this.CalculationMode = "pk";
                         break;
                     case "333V":
+                    case "733V":
                         OutputRange = "50mm";
                         this.CalculationMode = "trms";
                         break;
