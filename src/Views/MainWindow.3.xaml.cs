@@ -1060,17 +1060,8 @@ namespace _5580_Signal_Conditioner.Views
                     if (SignalConditionerCH1.AfterReadFlag)
                     {
                         //Hide buttons for feature not present in firmware compilation 10.xx
-                        //A later unit shows them again, with FSRTitle as it starts
-                        if (VersionManager.LegacyFirmware)
-                        {
-                            HideFSRNotOKButtons();
-                        }
-                        else
-                        {
-                            FSRTitle.Text = string.Empty;
-                            setUIVisibility(Visibility.Visible, new FrameworkElement[] { ch1AlertFSRViewbox,
-                                ch1DangerFSRViewbox, ch2AlertFSRViewbox, ch2DangerFSRViewbox, notOkViewbox, toolTipFSR });
-                        }
+                        //A later unit shows them again
+                        HideFSRNotOKButtons(VersionManager.LegacyFirmware);
 
                         //Settings are given default value when device is detected
                         DataSettings = new Settings();

@@ -593,17 +593,19 @@ namespace _5580_Signal_Conditioner.Views
         /// </summary>
         bool IsImpactFSR(string FSR) => int.Parse(FSR) <= 4;
 
-        void HideFSRNotOKButtons()
+        void HideFSRNotOKButtons(bool select)
         {
-            FSRTitle.Text = "(Not Ok)";
+            // True hides the FSR Not OK controls; false shows them, with FSRTitle as it starts.
+            Visibility fsrVisibility = select ? Visibility.Hidden : Visibility.Visible;
+            FSRTitle.Text = select ? "(Not Ok)" : string.Empty;
 
             //Relay Tab FSR Buttons
-            setUIVisibility(Visibility.Hidden, new FrameworkElement[] { ch1AlertFSRViewbox,
+            setUIVisibility(fsrVisibility, new FrameworkElement[] { ch1AlertFSRViewbox,
                                                                         ch1DangerFSRViewbox, 
                                                                         ch2AlertFSRViewbox,
                                                                         ch2DangerFSRViewbox });
 
-            setUIVisibility(Visibility.Hidden, new FrameworkElement[] { notOkViewbox, toolTipFSR});
+            setUIVisibility(fsrVisibility, new FrameworkElement[] { notOkViewbox, toolTipFSR});
         }
 
         void HideTunningSection(bool select)
