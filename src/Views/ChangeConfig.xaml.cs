@@ -1404,7 +1404,7 @@ namespace _5580_Signal_Conditioner.Views
 
             }
             cbSensorOutput2.SelectedIndex = cbSensorOutput1.SelectedIndex;
-            cbFSR2.SelectedIndex = cbFSR1.SelectedIndex;
+            cbFSR2.SelectedValue = cbFSR1.SelectedValue;
 
         }
         #endregion
@@ -1752,7 +1752,7 @@ namespace _5580_Signal_Conditioner.Views
                                         var ChannAccess = new UnitConfig("ch2", "str2", "ch2", "pwon", "b")
                                         {
                                             Keyways = SignalConditionerCH1.PulseID,
-                                            CustomChannelID = "2",
+                                            CustomChannelID = $"{cbchannel1ID.SelectedIndex + 2}",
                                             EnableDisableMode = "e"
                                         };
                                         var AccessFS = (ImpactMode2Set) ? "102A" : SignalConditionerCH1.FullScaleID;
