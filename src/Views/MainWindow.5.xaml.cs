@@ -390,11 +390,9 @@ namespace _5580_Signal_Conditioner.Views
             {
                 if (!SignalConditionerCH1.Impact.Enabled)
                 {
-                    // CH1 is converted when it is CH1-only, or when CH2 is enabled, supports
-                    // conversion and is not in impact mode. CH2 is only ever converted inside this
-                    // CH1 branch.
-                    if (SignalConditionerCH1.CH1Only() || 
-                        (SignalConditionerCH1.CH2Compatible() && SignalConditionerCH2.IsEnabled() && !SignalConditionerCH2.Impact.Enabled))
+                    // CH1 is converted on a CH1-only or two-channel unit. CH2 is only ever
+                    // converted inside this CH1 branch, when it is enabled and not in impact mode.
+                    if (SignalConditionerCH1.CH1Only() || SignalConditionerCH1.CH2Compatible())
                     {
                         string fsr = ConfigUtils.FindConversionFSR(SignalConditionerCH1);
                         // An empty result means there is no matching range, so the current range
@@ -403,8 +401,12 @@ namespace _5580_Signal_Conditioner.Views
                         {
                             LblFSRCH1.Text = DataSettings.GetFSRValRange(SignalConditionerCH1.InputID, fsr);
                             // Only the first three characters are stored, which drops the
-                            // input-type suffix. For example, "500V" is stored as "500".
-                            ConfigDictCH1["fsRange"] = fsr.Substring(0, 3);
+                            // input-type suffix. For example, "500V" is stored as "500". Legacy
+                            // firmware outside Simulation reads the range from the model strings.
+                            if (VersionManager.LegacyFirmware && !SimulationMode)
+                                Modelno5580Ch1 = Modelno5580Ch1.Substring(0, 4) + fsr.Substring(0, 3) + Modelno5580Ch1.Substring(7);
+                            else
+                                ConfigDictCH1["fsRange"] = fsr.Substring(0, 3);
                         }
 
                         if (SignalConditionerCH2.IsEnabled() && !SignalConditionerCH2.Impact.Enabled)
@@ -413,7 +415,10 @@ namespace _5580_Signal_Conditioner.Views
                             if (fsr2 != "")
                             {
                                 LblFSRCH2.Text = DataSettings.GetFSRValRange(SignalConditionerCH2.InputID, fsr2);
-                                ConfigDictCH2["fsRange"] = fsr2.Substring(0, 3);
+                                if (VersionManager.LegacyFirmware && !SimulationMode)
+                                    Modelno5580Ch2 = Modelno5580Ch2.Substring(0, 2) + fsr2.Substring(0, 3) + Modelno5580Ch2.Substring(5);
+                                else
+                                    ConfigDictCH2["fsRange"] = fsr2.Substring(0, 3);
                             }
                         }
                     }
