@@ -343,12 +343,10 @@ namespace _5580_Signal_Conditioner.Views
                 SignalConditionerCH2.Impact.Period = string.Format("{0}", (Double.Parse(SignalConditionerCH2.Impact.Period) / 10.0));
             }
 
-            // Unlike Threshold1, this start skips one extra character after the label. The value
-            // is then trimmed.
             if (completeLine.Contains("Threshold2: "))
             {
                 int start = completeLine.IndexOf("Threshold2: ", 0);
-                start += "Threshold2: ".Length + 1;
+                start += "Threshold2: ".Length;
                 int end = completeLine.IndexOf("RPM2: ") - 1;
 
                 SignalConditionerCH2.Impact.Threshold = completeLine.Substring(start, end - start).Trim();
