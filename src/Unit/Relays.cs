@@ -244,8 +244,8 @@ namespace _5580_Signal_Conditioner.Unit
             }
             else if (signalConditioner.HasSpeedProbe())
             {
-                // The cast cuts off the fraction before the start is added, so 15.9 + 20 gives 35.
-                relayValueField = Math.Round((int)nominalValue + signalConditioner.RangeStart, 0);
+                // Rounded to a whole RPM after the start is added, so 15.9 + 20 gives 36.
+                relayValueField = Math.Round(nominalValue + signalConditioner.RangeStart, 0);
             }
             else if (signalConditioner.ProximityInput() || (!signalConditioner.ProximityInput() && !signalConditioner.Impact.Enabled))
             {
