@@ -2559,10 +2559,11 @@ namespace _5580_Signal_Conditioner.Views
                 {
                     try
                     {
-                        // && binds before ||, so this reads as: (channel 2 enabled, no channel 2
-                        // filter and a non-empty InputSource) or (channel 1 enabled and no channel
-                        // 1 filter).
-                        if (ConfigCH2.IsEnabled() && (cbFilterRange2.SelectedIndex == -1 && ConfigCH2.InputSource != string.Empty) || ConfigCH1.IsEnabled() && cbFilterRange1.SelectedIndex == -1)
+                        // Band-pass combos are checked only on firmware that uses them; backwards-
+                        // compatible firmware uses the high/low-pass combos. Then: (channel 2
+                        // enabled, no channel 2 filter and a non-empty InputSource) or (channel 1
+                        // enabled and no channel 1 filter).
+                        if (!BackwardsCompatible && (ConfigCH2.IsEnabled() && (cbFilterRange2.SelectedIndex == -1 && ConfigCH2.InputSource != string.Empty) || ConfigCH1.IsEnabled() && cbFilterRange1.SelectedIndex == -1))
                         {
                             MessageBox.Show("Filter cannot be empty", "Filter Error");
                             return;
