@@ -12,7 +12,8 @@ namespace _5580_Signal_Conditioner.Unit
     {
         public int DisplayedNumeral { get; set; } = -1;
 
-        private readonly Settings _settings = new Settings();
+        // Built on each read, so the range table follows the connected firmware's flag.
+        private Settings _settings => new Settings();
 
         private readonly int _vibProbeHigh = 29;
 
