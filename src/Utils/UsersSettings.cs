@@ -234,7 +234,7 @@ namespace _5580_Signal_Conditioner.Utils
                     {
                         // With rod drop, under-levels are negative: danger must sit above
                         // -MaxScaleRange and below alert, e.g. max 10 allows danger -8, alert -4.
-                        if (-dangerUnderDub <= -(sigCond.RodDrop.MaxScaleRange) || dangerUnderDub >= alertUnderDub)
+                        if (dangerUnderDub <= -(sigCond.RodDrop.MaxScaleRange) || dangerUnderDub >= alertUnderDub)
                         {
                             msgEnd = $"{chnlTag}:\nDanger 'Under' level must be greater than {-(sigCond.RodDrop.MaxScaleRange)} {sigCond.Units} and less than {alertUnderDub} {sigCond.Units}.";
                             tag = "Danger Level";
