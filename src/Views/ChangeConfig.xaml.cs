@@ -2145,6 +2145,18 @@ namespace _5580_Signal_Conditioner.Views
                         // Channel 2 Configuration
                         if (SignalConditionerCH1.CH2Compatible() && ConfigCH2.IsEnabled())
                         {
+                            // In either sensor mode an impact channel 2 is sent with the impact
+                            // parameters held by MainWindow, as channel 1 is.
+                            if (!BackwardsCompatible && ConfigCH2.ImpactMode)
+                            {
+                                ConfigCH2.EnableDisableMode = "e";
+                                ConfigCH2.Keyways = "00";
+                                ConfigCH2.RPM = MainWindow.Get_iRPM("ch2");
+                                ConfigCH2.ThresholdValue = MainWindow.Get_iThreshold("ch2");
+                                ConfigCH2.Delta = MainWindow.Get_iDelta("ch2");
+                                ConfigCH2.BlankTime = MainWindow.Get_iBlankTime("ch2");
+                                ConfigCH2.MaxEvents = MainWindow.Get_iMaxEvents("ch2");
+                            }
                             if (Ch2SensorConfigMode == (int)Ch2SensorModes.Single)
                             {
                                 // Single mode: channel 2 reads channel 1's input, with its own
@@ -2179,23 +2191,8 @@ namespace _5580_Signal_Conditioner.Views
                                 }
                                 else
                                 {
-                                    if (ConfigCH2.ImpactMode)
-                                    {
-                                        ConfigCH2.EnableDisableMode = "e";
-                                        ConfigCH2.Keyways = "00";
-                                        ConfigCH2.RPM = MainWindow.Get_iRPM("ch2");
-                                        ConfigCH2.ThresholdValue = MainWindow.Get_iThreshold("ch2");
-                                        ConfigCH2.Delta = MainWindow.Get_iDelta("ch2");
-                                        ConfigCH2.BlankTime = MainWindow.Get_iBlankTime("ch2");
-                                        ConfigCH2.MaxEvents = MainWindow.Get_iMaxEvents("ch2");
-                                        stringToSend2 = ConfigCH2.ChannelConfiguration(SelectedInputValueCH2, SelectedFSRCH2
-                                        , SelectedFilterCH2, SelectedSensorCH2);
-                                    }
-                                    else
-                                    {
-                                        stringToSend2 = ConfigCH2.ChannelConfiguration(SelectedInputValueCH2, SelectedFSRCH2
-                                        , SelectedFilterCH2, SelectedSensorCH2);
-                                    }
+                                    stringToSend2 = ConfigCH2.ChannelConfiguration(SelectedInputValueCH2, SelectedFSRCH2
+                                    , SelectedFilterCH2, SelectedSensorCH2);
                                 }
 
                                 do
