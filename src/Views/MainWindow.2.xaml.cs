@@ -350,6 +350,13 @@ namespace _5580_Signal_Conditioner.Views
                     SerialPort.Write("fact\r");
                     Thread.Sleep(150);
                     Ch2AlertInputsEnabled(false);
+                    // On legacy firmware the model strings are rebuilt from the unit's reply, as
+                    // after a send, so a range changed on this screen is not kept.
+                    if (VersionManager.LegacyFirmware && !RetrievingModelNumber(ModelNoCH1, ModelNoCH2))
+                    {
+                        MessageBox.Show("Error: Retrieving configuration failed.\nPlease send settings again", "Unit Settings", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                        return;
+                    }
                     PopulateScreen();
                 }
             }
