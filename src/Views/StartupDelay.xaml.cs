@@ -1,4 +1,5 @@
 using _5580_Signal_Conditioner.Unit;
+using _5580_Signal_Conditioner.Utils;
 using System.IO.Ports;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -36,10 +37,23 @@ namespace _5580_Signal_Conditioner.Views
 
             if (ValidateStartupDelayInput(DelayTime))
             {
-                // The unit is unlocked before the delay command is sent.
-                serialPort.Write("unlk mtrx" + "\r");
-                Thread.Sleep(50);
-                serialPort.Write("\r");
+                // The unit is unlocked with the user's password, as for the other settings,
+                // before the delay command is sent. Without a password nothing is sent.
+                if (!UserSettings.KeepPassword)
+                {
+                    var authWindow = new PasswordWindow(serialPort);
+                    authWindow.ShowDialog();
+                    UserSettings.KeepPassword = authWindow.KeepPassword;
+                    UserSettings.SavedPassword = authWindow.SavedPassword;
+                    if (!authWindow.ReceivedPassword)
+                        return;
+                }
+                else
+                {
+                    serialPort.Write("unlk " + UserSettings.SavedPassword + "\r");
+                    Thread.Sleep(50);
+                    serialPort.Write("\r");
+                }
 
                 unitCommands.StudCommand(serialPort, DelayTime);
 
