@@ -30,7 +30,14 @@ namespace _5580_Signal_Conditioner.Views
             Close();
         }
 
-        protected override void OnClosing(CancelEventArgs e) => DialogResult = false;
+        /// <summary>
+        /// Any close other than OK gives a false result; OK keeps its true result.
+        /// </summary>
+        protected override void OnClosing(CancelEventArgs e)
+        {
+            if (DialogResult != true)
+                DialogResult = false;
+        }
 
         /// <summary>
         /// Each radio button stores a four-character sensor code, for example "003I" for the third
