@@ -1020,11 +1020,19 @@ namespace _5580_Signal_Conditioner.Unit
                     do
                     {
                         waitFlag = true;
-                        // If firc fails, fird is not sent. The attempt then ends with
-                        // restartFilterFIRA still false, so the loop exits without retrying.
+                        // If firc fails, fird is not sent. The attempt is retried and uses a
+                        // retry, like a timed-out one; when the retries run out the stage fails.
                         if (!FircCommand(serialPort, Channel.FIR1NumTaps, Channel.FilterSelected1, Channel.QFactorFIR1,
                             Channel.FIR1CheckSum))
+                        {
                             waitFlag = false;
+                            restartFilterFIRA = true;
+                            if (--retries3 == 0)
+                            {
+                                ChangeConfig.Set_Filters_Resend_Failed();
+                                return false;
+                            }
+                        }
                         else
                         {
                             if (!FirdCommand(serialPort, Channel.listFilterTapFIR1, Channel.FIR1NumTaps))
@@ -1151,8 +1159,7 @@ namespace _5580_Signal_Conditioner.Unit
                     } while (restartFilterDefaultFIRA == true);
                 }
 
-                // Second FIR stage, with the same logic as the first. A firc failure here does set
-                // a restart, so it goes round the loop again without using a retry.
+                // Second FIR stage, with the same logic as the first.
                 if (Channel.listFilterTapFIR2.Count !=
                     0) // if there is at least 1 tap to  filter, i.e. user sets something different than passthrough, 
                 {
@@ -1166,6 +1173,11 @@ namespace _5580_Signal_Conditioner.Unit
                         {
                             waitFlag = false;
                             restartFilterFIRB = true;
+                            if (--retries1 == 0)
+                            {
+                                ChangeConfig.Set_Filters_Resend_Failed();
+                                return false;
+                            }
                         }
                         else
                         {
