@@ -54,10 +54,14 @@ namespace _5580_Signal_Conditioner.Unit
         /// </summary>
         private static void OnTimedEvent(Object source, System.Timers.ElapsedEventArgs e)
         {
-            aTimer.Stop();
-            aTimer.Dispose();
+            // The timer that fired is stopped, not aTimer: a late tick of an earlier timer must
+            // neither stop the current one nor end its wait.
+            var timer = (System.Timers.Timer)source;
+            timer.Stop();
+            timer.Dispose();
             Console.WriteLine("The Elapsed event was raised at {0:HH:mm:ss.fff}", e.SignalTime);
-            waitFlag= false;
+            if (timer == aTimer)
+                waitFlag= false;
         }
 
         /// <summary>

@@ -205,10 +205,13 @@ namespace _5580_Signal_Conditioner.Views
         /// </summary>
         private static void OnTimedEvent(object source, ElapsedEventArgs e)
         {
-            aTimer.Stop();
-            aTimer.Dispose();
+            // A late tick of an earlier timer neither stops the current one nor ends its wait.
+            var timer = (Timer)source;
+            timer.Stop();
+            timer.Dispose();
             Console.WriteLine("The Elapsed event was raised at {0:HH:mm:ss.fff}", e.SignalTime);
-            waitFlag = false;
+            if (timer == aTimer)
+                waitFlag = false;
         }
 
         #region Constructor

@@ -444,14 +444,16 @@ namespace _5580_Signal_Conditioner.Views
 
         /// <summary>
         /// One-shot behaviour: although AutoReset is true, the first Elapsed stops and disposes the
-        /// shared timer.
+        /// timer that fired. A late tick of an earlier timer does not end the current wait.
         /// </summary>
         private static void OnTimedEvent(Object source, ElapsedEventArgs e)
         {
-            aTimer.Stop();
-            aTimer.Dispose();
+            var timer = (System.Timers.Timer)source;
+            timer.Stop();
+            timer.Dispose();
             Console.WriteLine("The Elapsed event was raised at {0:HH:mm:ss.fff}", e.SignalTime);
-            WaitFlag = false;
+            if (timer == aTimer)
+                WaitFlag = false;
         }
 
         void BtnStartTunning_Click(object sender, RoutedEventArgs e)
