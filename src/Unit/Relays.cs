@@ -92,8 +92,9 @@ namespace _5580_Signal_Conditioner.Unit
         public bool HasFiftyPercentTrigger()
         {
             // Rod drop relays depend on this check, since 50 is the midpoint of the 0-100 scale.
+            // Levels are compared as numbers, so the two-decimal "50.00" counts too.
             return new[] { AlertThresholdLevel, AlertUnderThresholdLevel,
-                    DangerThresholdLevel, DangerUnderThresholdLevel }.Any(level => level == "50");
+                    DangerThresholdLevel, DangerUnderThresholdLevel }.Any(level => double.TryParse(level, out var value) && value == 50);
         }
         /// <summary>
         /// Returns the x100 input value to output between 4 to 20 mA.
