@@ -1882,11 +1882,10 @@ namespace _5580_Signal_Conditioner.Unit
                     {
                         if (inputID == "2" && impact)
                         {
-                            // Only the impact entries added when backwards compatibility is off
-                            // carry "mV, pk-pk" in Description2. When the backwards-compatible
-                            // table is loaded, this filter gives an empty list.
+                            // The impact entries of both tables read "0 - 16 Impacts" in
+                            // Description; only those of the newer table carry "mV, pk-pk".
                             getList2 = getList.FindAll(x =>
-                                x.Description2.Contains("mV, pk-pk")
+                                x.Description.Contains("Impacts")
                             );
                             getList = getList2;
                         }
@@ -1895,11 +1894,10 @@ namespace _5580_Signal_Conditioner.Unit
                             getList2 = getList.FindAll(x => x.Description2.Contains("English"));
                         }
                     }
-                    else if (impact)
+                    else if (inputID == "2" && impact)
                     {
-                        // This branch applies to any input except 3 when metric units are on,
-                        // keeping only entries whose Description2 contains "mV, pk-pk".
-                        getList2 = getList.FindAll(x => x.Description2.Contains("mV, pk-pk"));
+                        // Impact ranges are input 2 ones and have no unit system, as in English.
+                        getList2 = getList.FindAll(x => x.Description.Contains("Impacts"));
                     }
                     else
                     {
