@@ -19,29 +19,33 @@ using System.Collections.Generic;
 
         public IList<Signal_FullScaleRange> GetFSRData()
         {
-            // A new context is created on every call and is never disposed.
-            DB = new DatabaseContext();
-
-            var query = from fsrID in DB.Signal_FullScaleRange select fsrID;
-            listFSRange = query.ToList();
+            // A new context is created on every call and disposed once the rows are read.
+            using (DB = new DatabaseContext())
+            {
+                var query = from fsrID in DB.Signal_FullScaleRange select fsrID;
+                listFSRange = query.ToList();
+            }
             return listFSRange;
         }
         public IList<Signal_FilterRange> GetFilterRangeData()
         {
-            DB = new DatabaseContext();
-            var query = from filterID in DB.Signal_FilterRange select filterID;
-            listFilterRange = query.ToList();
+            using (DB = new DatabaseContext())
+            {
+                var query = from filterID in DB.Signal_FilterRange select filterID;
+                listFilterRange = query.ToList();
+            }
             return listFilterRange;
         }
 
         public void GetFilterTapsData()
         {
-            DB = new DatabaseContext();
-
-            var filterRangeQuery = from filterID in DB.Signal_FilterRange select filterID;
-            listFilterRange = filterRangeQuery.ToList();
-            var filterTaps = from filterID in DB.Signal_FilterTaps select filterID;
-            listFilterTap = filterTaps.ToList();
+            using (DB = new DatabaseContext())
+            {
+                var filterRangeQuery = from filterID in DB.Signal_FilterRange select filterID;
+                listFilterRange = filterRangeQuery.ToList();
+                var filterTaps = from filterID in DB.Signal_FilterTaps select filterID;
+                listFilterTap = filterTaps.ToList();
+            }
         }
 
         public string GetHomePath()
