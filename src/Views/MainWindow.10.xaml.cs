@@ -17,7 +17,8 @@ namespace _5580_Signal_Conditioner.Views
 
         private void BtnSetScaleCh2_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            if (ch2ScaleInputText.Text == "")
+            // An empty box, or text that is not a number, is refused with the same message.
+            if (!double.TryParse(ch2ScaleInputText.Text, out double scaleInput))
             {
                 System.Windows.MessageBox.Show("Input a scale value, then Set Scale", "SA6350 Scale Tunning", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
             }
@@ -30,7 +31,7 @@ namespace _5580_Signal_Conditioner.Views
                 // The entered value is divided by 100000 before it is sent, and the value read
                 // back is multiplied by 100000 for display. For example, an entry of 12345 is sent
                 // as 0.12345.
-                double scale = double.Parse(ch2ScaleInputText.Text) / 100000;
+                double scale = scaleInput / 100000;
                 
                 // Scale tuning applies only when channel 2 is configured with input ID "4". Any
                 // other input shows a warning, clears the entry and turns the button back on.
@@ -55,7 +56,8 @@ namespace _5580_Signal_Conditioner.Views
                     if (UserSettings.UserPassword)
                     {
                         System.Threading.Thread.Sleep(100);
-                        SerialPort.Write("fcal c ch2 a 5 e " + newScale + "\r");
+                        // The scale goes out with a point whatever the locale.
+                        SerialPort.Write("fcal c ch2 a 5 e " + newScale.ToString(CultureInfo.InvariantCulture) + "\r");
 
                         System.Threading.Thread.Sleep(200);
                         GetInfoData = true;
@@ -66,9 +68,12 @@ namespace _5580_Signal_Conditioner.Views
 
                         System.Threading.Thread.Sleep(100);
                         // Blocks the calling thread until CH2Scalen2 is set again elsewhere, which
-                        // is expected to happen while the reply to "info" is parsed. There is no
-                        // timeout, so if no reply arrives the window stops responding.
-                        while (CH2Scalen2 == null) { }
+                        // is expected to happen while the reply to "info" is parsed, for at most
+                        // 2 s. Without a reply the parse below throws, and the catch reports it.
+                        SetTimer(2000);
+                        while (CH2Scalen2 == null && WaitFlag) { }
+                        aTimer.Stop();
+                        aTimer.Dispose();
                         double scale_ = double.Parse(CH2Scalen2) * 100000;
                         Ch2ScaleInfo.Text = scale_.ToString();
                         System.Threading.Thread.Sleep(100);
@@ -80,6 +85,10 @@ namespace _5580_Signal_Conditioner.Views
                         {
                             SetApptoDefault();
                             DisableTunning();
+                            // Disconnected and not tuning, so the next clicks connect and start
+                            // tuning.
+                            IsConnected = 1;
+                            IsTunning = 1;
                             BtnTunningConnect.Visibility = System.Windows.Visibility.Visible;
                             BtnTunningConnect.IsEnabled = true;
                             BtnStartTunning.IsEnabled = false;
@@ -98,7 +107,11 @@ namespace _5580_Signal_Conditioner.Views
                         btnCh2SetSCale.IsEnabled = true;
                     }
                 }
-                catch { }
+                catch (Exception error)
+                {
+                    System.Windows.MessageBox.Show($"Scale could not be set or read back.\n{error.Message}", "SA6350 Scale Tunning", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+                    btnCh2SetSCale.IsEnabled = true;
+                }
             }
         }
 

@@ -667,9 +667,8 @@ namespace _5580_Signal_Conditioner.Views
 
         void BtnSetScaleCh1_Click(object sender, RoutedEventArgs e)
         {
-            // Only an empty box is caught here. Non-numeric text makes double.Parse below throw,
-            // and that happens before the try block.
-            if (ch1ScaleInputText.Text == "")
+            // An empty box, or text that is not a number, is refused with the same message.
+            if (!double.TryParse(ch1ScaleInputText.Text, out double scaleInput))
             {
                 MessageBox.Show("Input a scale value, then Set Scale", "SA6350 Scale Tunning", MessageBoxButton.OK, MessageBoxImage.Information);
             }
@@ -680,7 +679,7 @@ namespace _5580_Signal_Conditioner.Views
                 // this write.
                 UserSettings.UserPassword = false;
                 // the entered value is divided by 1e5 to get the raw scale number for the analog circuit
-                double scaleToSend = double.Parse(ch1ScaleInputText.Text) / 100000d;
+                double scaleToSend = scaleInput / 100000d;
 
                 // Tuning is allowed only when channel 1's input ID is "4". Any other configuration
                 // resets the input and leaves.
@@ -713,7 +712,7 @@ namespace _5580_Signal_Conditioner.Views
                     }
 
                     // Any exception from the password step, the serial writes or parsing the reply
-                    // is swallowed. In that case the Set Scale button stays disabled.
+                    // is shown, and the Set Scale button is turned back on.
                     try
                     {
                         PasswordHandler();
@@ -722,8 +721,9 @@ namespace _5580_Signal_Conditioner.Views
                         {
                             System.Threading.Thread.Sleep(100);
                             // Sends the scale as a decimal string so it never goes out in exponent
-                            // form. The command prefix is fixed for channel 1.
-                            SerialPort.Write("fcal c ch1 a 5 e " + decimalString.ToString() + "\r");
+                            // form, with a point whatever the locale. The command prefix is fixed
+                            // for channel 1.
+                            SerialPort.Write("fcal c ch1 a 5 e " + decimalString.ToString(System.Globalization.CultureInfo.InvariantCulture) + "\r");
                             System.Threading.Thread.Sleep(200);
 
                             //recap information back to user
@@ -736,12 +736,14 @@ namespace _5580_Signal_Conditioner.Views
                             SerialPort.Write("info\r");
                             System.Threading.Thread.Sleep(100);
                             // Busy-waits on the UI thread until something else sets CH1Scalen2
-                            // again after the "info" request. That code runs elsewhere, presumably
-                            // the serial receive path. If no reply arrives, this loop never ends
-                            // and the window stays frozen.
-                            while (CH1Scalen2 == null)
+                            // again after the "info" request, for at most 2 s. Without a reply
+                            // the parse below throws, and the catch reports it.
+                            SetTimer(2000);
+                            while (CH1Scalen2 == null && WaitFlag)
                             {
                             } //wait for echo back
+                            aTimer.Stop();
+                            aTimer.Dispose();
                             double TunningCh1ScaleInfo = double.Parse(CH1Scalen2) * 100000d;
 
                             Ch1ScaleInfo.Text = $"{TunningCh1ScaleInfo}";
@@ -755,6 +757,10 @@ namespace _5580_Signal_Conditioner.Views
                             {
                                 SetApptoDefault(); // reset to normal labels/ranges
                                 DisableTunning();
+                                // Disconnected and not tuning, so the next clicks connect and
+                                // start tuning.
+                                IsConnected = 1;
+                                IsTunning = 1;
                                 BtnTunningConnect.Visibility = Visibility.Visible;
                                 BtnTunningConnect.IsEnabled = true;
                                 BtnStartTunning.IsEnabled = false;
@@ -775,8 +781,10 @@ namespace _5580_Signal_Conditioner.Views
                             btnCh1SetSCale.IsEnabled = true;
                         }
                     }
-                    catch
+                    catch (Exception error)
                     {
+                        MessageBox.Show($"Scale could not be set or read back.\n{error.Message}", "SA6350 Scale Tunning", MessageBoxButton.OK, MessageBoxImage.Error);
+                        btnCh1SetSCale.IsEnabled = true;
                     }
                 }
             }
