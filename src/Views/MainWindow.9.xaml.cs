@@ -88,10 +88,10 @@ namespace _5580_Signal_Conditioner.Views
                 PopulateRelayValues(sigCond);
             }
 
-            // The message wording follows the radio button, which matches the new state only if
-            // the send succeeded.
-            string enable = radioBtnRD.IsChecked.GetValueOrDefault() ? "enabled" : "disabled";
-            string enableHelp = radioBtnRD.IsChecked.GetValueOrDefault() ? "\n\nPlese ensure appropriate values for L1 & L2 are entered for your setup. Click update button after entering L1 & L2." : "";
+            // The message wording follows the Enabled flag, which changes only when the send
+            // succeeded; the radio button stays checked from the click after a failed enable.
+            string enable = sigCond.RodDrop.Enabled ? "enabled" : "disabled";
+            string enableHelp = sigCond.RodDrop.Enabled ? "\n\nPlese ensure appropriate values for L1 & L2 are entered for your setup. Click update button after entering L1 & L2." : "";
             PopulateScreen();
 
             // The message shows only on real hardware when a password grant is active.
