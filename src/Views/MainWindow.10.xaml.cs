@@ -320,7 +320,7 @@ namespace _5580_Signal_Conditioner.Views
                         // have speed probes, the same full-scale ID, a valid RR RPM and pulse ID
                         // "1" on each. These checks run in that order, and the first one that
                         // fails sets the message. If either channel is disabled, nothing is sent
-                        // and the message still reads "enabled".
+                        // and the message says so.
                         if (SignalConditionerCH1.IsEnabled() && SignalConditionerCH2.IsEnabled())
                         {
                             if (SignalConditionerCH1.HasSpeedProbe() && SignalConditionerCH2.HasSpeedProbe())
@@ -358,6 +358,10 @@ namespace _5580_Signal_Conditioner.Views
                             {
                                 message = "Both channels must be configured for 4000RPM (speed) to enable reverse rotation";
                             }
+                        }
+                        else
+                        {
+                            message = "Both channels must be enabled to enable reverse rotation";
                         }
                     }
 
