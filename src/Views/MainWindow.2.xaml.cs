@@ -451,14 +451,14 @@ namespace _5580_Signal_Conditioner.Views
                         LblFWVersionVal.Text = SignalConditionerCH1.UnitInfo.FirmwareVersion;
                         LblSerialNoVal.Text = SignalConditionerCH1.UnitInfo.SerialNo;
 
+                        // A failed read is reported, and the overlay and controls are still
+                        // restored below.
                         if (!RetrievingModelNumber(ModelNoCH1, ModelNoCH2))
                         {
                             MessageBox.Show("Error reading device configuration", "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
-                            return;
                         }
-
                         // Updating GUI for new FW version
-                        if (!VersionManager.LegacyFirmware)
+                        else if (!VersionManager.LegacyFirmware)
                         {
                             PopulateScreen();
                         }
