@@ -436,10 +436,11 @@ namespace _5580_Signal_Conditioner.Views
                 // The offset is the label length plus 3, which is 12 characters from the start of
                 // "Serial No".
                 start += "Serial No".Length + 3;
-                // A serial number of 0 is kept as the single character "0", with no padding.
+                // A serial number of 0 is kept as the single character "0", with no padding. It
+                // follows a single space, so it sits one place before the offset.
                 if (completeLine.Contains("Serial No: 0"))
                 {
-                    SignalConditionerCH1.UnitInfo.SerialNo = completeLine.Substring(start, 1);
+                    SignalConditionerCH1.UnitInfo.SerialNo = completeLine.Substring(start - 1, 1);
                     SignalConditionerCH2.UnitInfo.SerialNo = SignalConditionerCH1.UnitInfo.SerialNo;
                 }
                 else
