@@ -363,12 +363,13 @@ namespace _5580_Signal_Conditioner.Views
                             BtnChangeConfig_Click(this, new RoutedEventArgs());
                             return;
                         }
-                    // Declining flips the checkbox back and runs the conversion again to undo it.
-                    // Closing the dialog returns No, since MessageBoxResult.No is the default
-                    // result.
+                    // Declining flips the checkbox and the unit setting back and runs the
+                    // conversion again to undo it. Closing the dialog returns No, since
+                    // MessageBoxResult.No is the default result.
                     case MessageBoxResult.No:
                         {
                             checkBoxUnits.IsChecked = !checkBoxUnits.IsChecked;
+                            UserSettings.MetricUnits = (bool)checkBoxUnits.IsChecked;
                             // These sleeps block the UI thread for 100 ms each.
                             Thread.Sleep(100);
                             ToggleMetricUnits(this, new RoutedEventArgs());
