@@ -122,10 +122,11 @@ namespace _5580_Signal_Conditioner.Views
                         {
                             // The configuration is re-read from the unit so the screen reflects
                             // what the unit actually holds, not what was sent.
+                            // A failed re-read is reported; the controls are still unlocked
+                            // below.
                             if (!RetrievingModelNumber(ModelNoCH1, ModelNoCH2))
                             {
                                 MessageBox.Show("Error: Retrieving configuration failed.\nPlease send settings again", "Impact Settings", MessageBoxButton.OK, MessageBoxImage.Information);
-                                return; 
                             }
                             btnImpactSendCH1.IsEnabled = true;
                             ConfiguringImpact = false;
@@ -168,18 +169,22 @@ namespace _5580_Signal_Conditioner.Views
                             AccelConfiguration(impactprogress, impactChannel1);
                         });
 
-                        // On failure the progress bar is reset and the handler returns without
-                        // unchecking the model.
+                        // On failure the progress bar is reset and hidden, and the controls are
+                        // unlocked, without unchecking the model.
                         if (!_impactSet)
                         {
                             impactProgressBar.Value = 0;
+                            impactProgressBar.Visibility = Visibility.Hidden;
+                            InProgressImpactInfo(SignalConditionerCH1, true);
+                            EnableImpactRadioButtons(SignalConditionerCH1, true);
+                            DisableTabsI(true);
                             return;
                         }
                         impactProgressBar.Value = 100;
+                        // A failed re-read is reported; the disable itself went through.
                         if (!RetrievingModelNumber(ModelNoCH1, ModelNoCH2))
                         {
                             MessageBox.Show("Error: Retrieving configuration failed.\nPlease send settings again", "Impact Settings", MessageBoxButton.OK, MessageBoxImage.Information);
-                            return;
                         }
                         if (MessageBox.Show($"Channel {SignalConditionerCH1.DisplayedNumeral} Impact Disabled.\n", "Impact", MessageBoxButton.OK, MessageBoxImage.Asterisk) == MessageBoxResult.OK)
                         {
@@ -316,10 +321,11 @@ namespace _5580_Signal_Conditioner.Views
                         PopulateScreen();
                         if (MessageBox.Show($"Channel {SignalConditionerCH2.DisplayedNumeral} Impact Enabled.\n", "Impact", MessageBoxButton.OK, MessageBoxImage.Asterisk) == MessageBoxResult.OK)
                         {
+                            // A failed re-read is reported; the controls are still unlocked
+                            // below.
                             if (!RetrievingModelNumber(ModelNoCH1, ModelNoCH2))
                             {
                                 MessageBox.Show("Error: Retrieving configuration failed.\nPlease send settings again", "Impact Settings", MessageBoxButton.OK, MessageBoxImage.Information);
-                                return;
                             }
                             ConfiguringImpact = false;
                             impactProgressBar.Visibility = Visibility.Hidden;
@@ -372,13 +378,17 @@ namespace _5580_Signal_Conditioner.Views
                         if (!_impactSet)
                         {
                             impactProgressBar.Value = 0;
+                            impactProgressBar.Visibility = Visibility.Hidden;
+                            InProgressImpactInfo(SignalConditionerCH2, true);
+                            EnableImpactRadioButtons(SignalConditionerCH2, true);
+                            DisableTabsI(true);
                             return;
                         }
                         impactProgressBar.Value = 100;
+                        // A failed re-read is reported; the disable itself went through.
                         if (!RetrievingModelNumber(ModelNoCH1, ModelNoCH2))
                         {
                             MessageBox.Show("Error: Retrieving configuration failed.\nPlease send settings again", "Impact Settings", MessageBoxButton.OK, MessageBoxImage.Information);
-                            return;
                         }
                         if (MessageBox.Show($"Channel {SignalConditionerCH2.DisplayedNumeral} Impact Disabled.\n", "Impact", MessageBoxButton.OK, MessageBoxImage.Asterisk) == MessageBoxResult.OK)
                         {
@@ -452,6 +462,10 @@ namespace _5580_Signal_Conditioner.Views
                     if (!RetrievingModelNumber(ModelNoCH1, ModelNoCH2))
                     {
                         MessageBox.Show("Error: Retrieving configuration failed.\nPlease send settings again", "Impact Settings", MessageBoxButton.OK, MessageBoxImage.Information);
+                        impactProgressBar.Visibility = Visibility.Hidden;
+                        DisableTabsI(true);
+                        EnableImpactRadioButtons(SignalConditionerCH1, true);
+                        InProgressImpactInfo(SignalConditionerCH1, true);
                         return;
                     }
                     // The channel model is refreshed from the unit after the re-read, so later
@@ -536,6 +550,10 @@ namespace _5580_Signal_Conditioner.Views
                     if (!RetrievingModelNumber(ModelNoCH1, ModelNoCH2))
                     {
                         MessageBox.Show("Error: Retrieving configuration failed.\nPlease send settings again", "Impact Settings", MessageBoxButton.OK, MessageBoxImage.Information);
+                        impactProgressBar.Visibility = Visibility.Hidden;
+                        DisableTabsI(true);
+                        EnableImpactRadioButtons(SignalConditionerCH2, true);
+                        InProgressImpactInfo(SignalConditionerCH2, true);
                         return;
                     }
                     SetImpactInfoFromUnit(_CH2);
