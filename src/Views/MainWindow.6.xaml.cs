@@ -142,6 +142,8 @@ namespace _5580_Signal_Conditioner.Views
                         MessageBoxButton.OK,
                         MessageBoxImage.Error
                         );
+                        // Nothing is sent with values that could not be validated.
+                        return;
                     }
                 }
             }
@@ -153,6 +155,7 @@ namespace _5580_Signal_Conditioner.Views
                 MessageBoxButton.OK,
                 MessageBoxImage.Error
                 );
+                return;
             }
 
             // The click handler clears UserSettings.UserPassword before this runs. Sending
@@ -249,6 +252,8 @@ namespace _5580_Signal_Conditioner.Views
                 }
                 catch (Exception error)
                 {
+                    // A failed final write does not count as loaded.
+                    _relaySet = false;
                     MessageBox.Show(
                     $"Error: Settings could not be configured{error}",
                     "Relay Settings",
