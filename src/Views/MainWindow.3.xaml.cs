@@ -26,7 +26,9 @@ namespace _5580_Signal_Conditioner.Views
     public partial class MainWindow : Window, INotifyPropertyChanged
     {
         //Get configuration from device for Restore Factory Configuration
-        private async void RetrieveConfiguration(IProgress<int> progressbarProgress)
+        // Returns a Task, so the caller's await ends only when the restore, with its delays, is
+        // done.
+        private async Task RetrieveConfiguration(IProgress<int> progressbarProgress)
         {
             bool success = false;
             // Cleared first so that every early return below leaves it false; only the final step
