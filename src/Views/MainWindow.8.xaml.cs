@@ -728,9 +728,15 @@ namespace _5580_Signal_Conditioner.Views
                 SerialPort.Write("gepk c " + channel + "\r");                   // Send peak command to get peak value
                 Thread.Sleep(200);                                              // Wait for device to send the information back (Getting pk value can take a couple of cyles to get information --> because the unit has tor reset to 0)
                 // A PeakValue of -1 means no reply has arrived yet. DataReceivedHandler replaces
-                // it when the unit answers.
-                do {} while (PeakValue == -1);                                  // Wait for change; PeakValue is updated on DataReceivedHandler
-                peakValueText.Text = $"{PeakValue}";
+                // it when the unit answers. The wait ends after 2 s without a reply.
+                SetTimer(2000);
+                do {} while (PeakValue == -1 && WaitFlag);                      // Wait for change; PeakValue is updated on DataReceivedHandler
+                aTimer.Stop();
+                aTimer.Dispose();
+                if (PeakValue == -1)
+                    MessageBox.Show("No peak value received from the unit.", "Impact", MessageBoxButton.OK, MessageBoxImage.Warning);
+                else
+                    peakValueText.Text = $"{PeakValue}";
                 PeakValue = -1;                                                 // Reset to -1 so that next time the get pk button is clicked this loop will execute
             }
             // Green marks that a peak value has been displayed.
