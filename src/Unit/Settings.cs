@@ -21,15 +21,15 @@ namespace _5580_Signal_Conditioner.Unit
         /// Each list is filled once in the constructor and never changes afterwards, except through
         /// references handed out by the list getters.
         /// </summary>
-        private readonly List<Itemvalues> Aitems = new List<Itemvalues>();
-        private readonly List<Itemvalues> Bitems = new List<Itemvalues>();
-        private readonly List<Itemvalues> CCCCitems = new List<Itemvalues>();
-        private readonly List<Itemvalues> Ditems = new List<Itemvalues>();
-        private readonly List<Itemvalues> Eitems = new List<Itemvalues>();
-        private readonly List<Itemvalues> FFFitems = new List<Itemvalues>();
-        private readonly List<Itemvalues> GGitems = new List<Itemvalues>();
-        private readonly List<Itemvalues> Hitems = new List<Itemvalues>();
-        private readonly List<Itemvalues> Jitems = new List<Itemvalues>();
+        private readonly List<Itemvalues> ChannelItems = new List<Itemvalues>();
+        private readonly List<Itemvalues> InputSignalTypeItems = new List<Itemvalues>();
+        private readonly List<Itemvalues> FullScaleRangeItems = new List<Itemvalues>();
+        private readonly List<Itemvalues> HighPassFilterItems = new List<Itemvalues>();
+        private readonly List<Itemvalues> LowPassFilterItems = new List<Itemvalues>();
+        private readonly List<Itemvalues> SensorOutputItems = new List<Itemvalues>();
+        private readonly List<Itemvalues> PulsesPerRevItems = new List<Itemvalues>();
+        private readonly List<Itemvalues> HazardousItems = new List<Itemvalues>();
+        private readonly List<Itemvalues> RelayItems = new List<Itemvalues>();
         private readonly DBConnection DB = new DBConnection();
 
         public IList<Signal_FilterRange> listFilterRange { get; set; } =
@@ -69,7 +69,7 @@ namespace _5580_Signal_Conditioner.Unit
 
         public Settings()
         {
-            Aitems.Add(
+            ChannelItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -78,7 +78,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "",
                 }
             );
-            Aitems.Add(
+            ChannelItems.Add(
                 new Itemvalues
                 {
                     InputID = "2",
@@ -87,7 +87,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "",
                 }
             );
-            Aitems.Add(
+            ChannelItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -96,15 +96,15 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "",
                 }
             );
-            Bitems.Add(new Itemvalues { InputID = "1", Description = "Velocity Sensor" });
-            Bitems.Add(new Itemvalues { InputID = "2", Description = "Accelerometer" });
-            Bitems.Add(new Itemvalues { InputID = "3", Description = "Proximity Probe System" });
+            InputSignalTypeItems.Add(new Itemvalues { InputID = "1", Description = "Velocity Sensor" });
+            InputSignalTypeItems.Add(new Itemvalues { InputID = "2", Description = "Accelerometer" });
+            InputSignalTypeItems.Add(new Itemvalues { InputID = "3", Description = "Proximity Probe System" });
 
-            // InputID here means the sensor type from Bitems: 1 velocity, 2 accelerometer, 3
-            // proximity. Codes repeat across inputs, for example "102V" and "102A", so lookups
-            // filter by InputID before Value. The order within each group matters, because
-            // GetFullScaleRangeList slices input 1 by position.
-            CCCCitems.Add(
+            // InputID here means the sensor type from InputSignalTypeItems: 1 velocity, 2
+            // accelerometer, 3 proximity. Codes repeat across inputs, for example "102V" and
+            // "102A", so lookups filter by InputID before Value. The order within each group
+            // matters, because GetFullScaleRangeList slices input 1 by position.
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -113,7 +113,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Velocity / English System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -122,7 +122,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Velocity / English System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -131,7 +131,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Velocity / English System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -140,7 +140,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Velocity / English System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -149,7 +149,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Velocity / English System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -158,7 +158,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Velocity / English System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -167,7 +167,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Displacement / English System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -176,7 +176,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Displacement / English System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -185,7 +185,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Velocity / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -194,7 +194,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Velocity / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -203,7 +203,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Velocity / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -212,7 +212,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Velocity / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -221,7 +221,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Displacement / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -233,7 +233,7 @@ namespace _5580_Signal_Conditioner.Unit
             // From here input 1 repeats the same English and metric ranges under 5xx/7xx codes,
             // without the "(Integrated)" label. GetFullScaleRangeList picks this block when
             // fullscaleID is above 500.
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -242,7 +242,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Velocity / English System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -251,7 +251,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Velocity / English System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -260,7 +260,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Velocity / English System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -269,7 +269,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Velocity / English System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -278,7 +278,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Velocity / English System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -287,7 +287,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Velocity / English System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -296,7 +296,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Displacement / English System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -305,7 +305,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Displacement / English System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -314,7 +314,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Velocity / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -323,7 +323,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Velocity / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -332,7 +332,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Velocity / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -341,7 +341,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Velocity / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -350,7 +350,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "Displacement / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -367,7 +367,7 @@ namespace _5580_Signal_Conditioner.Unit
             // and baseline bands, and 004I does not exist.
             if (MainWindow.Get_Backwards_Compatibility())
             {
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -376,7 +376,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -385,7 +385,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -394,7 +394,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -403,7 +403,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -412,7 +412,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -421,7 +421,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -430,7 +430,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -439,7 +439,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -448,7 +448,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -457,7 +457,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -466,7 +466,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -475,7 +475,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -484,7 +484,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -493,7 +493,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -502,7 +502,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Velocity / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -511,7 +511,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Velocity / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -520,7 +520,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Velocity / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -529,7 +529,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Velocity / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -538,7 +538,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -547,7 +547,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -556,7 +556,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -565,7 +565,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -574,7 +574,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -583,7 +583,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -592,7 +592,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Velocity / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -601,7 +601,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Velocity / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -610,7 +610,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Velocity / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -619,7 +619,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Velocity / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -628,7 +628,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Low, <500 RPM and <500mV Baseline)",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -637,7 +637,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Medium, 500-1000 RPM and <500mV Baseline",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -653,7 +653,7 @@ namespace _5580_Signal_Conditioner.Unit
                 // absent here, 137A reads 35 g rms and 337A reads 350 m/s² rms. The impact entries
                 // become 001I–004I with mV, pk-pk range text, which the impact filter in
                 // GetFullScaleRangeList matches.
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -662,7 +662,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -671,7 +671,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -680,7 +680,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -689,7 +689,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -698,7 +698,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -707,7 +707,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -716,7 +716,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -725,7 +725,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -734,7 +734,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -743,7 +743,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -752,7 +752,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -761,7 +761,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -770,7 +770,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Velocity / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -779,7 +779,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Velocity / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -788,7 +788,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Velocity / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -797,7 +797,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Velocity / English System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -806,7 +806,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -815,7 +815,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -824,7 +824,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -833,7 +833,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Acceleration / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -842,7 +842,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Velocity / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -851,7 +851,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Velocity / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -860,7 +860,7 @@ namespace _5580_Signal_Conditioner.Unit
                         Description2 = "Velocity / Metric System",
                     }
                 );
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -871,7 +871,7 @@ namespace _5580_Signal_Conditioner.Unit
                 );
                 // Each impact code gives its sensor range as an upper limit in millivolts. The
                 // four limits rise with the code: 1500, 2500, 5000 and 9000.
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -884,7 +884,7 @@ namespace _5580_Signal_Conditioner.Unit
                             ),
                     }
                 ); //This is New Sensor Option
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -897,7 +897,7 @@ namespace _5580_Signal_Conditioner.Unit
                             ),
                     }
                 ); //This is New Sensor Option
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -910,7 +910,7 @@ namespace _5580_Signal_Conditioner.Unit
                             ),
                     }
                 ); //This is New Sensor Option
-                CCCCitems.Add(
+                FullScaleRangeItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -928,7 +928,7 @@ namespace _5580_Signal_Conditioner.Unit
             // Proximity ranges carry their kind in Description2 as "(Vibration)", "(Position)" or
             // "(Speed)". The English entries have no unit-system text in Description2, and are
             // told apart from metric ones by "mils" or "µm" in Description.
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -937,7 +937,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Vibration)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -946,7 +946,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Vibration)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -955,7 +955,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Vibration)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -964,7 +964,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Vibration)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -973,7 +973,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Vibration)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -982,7 +982,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Vibration)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -991,7 +991,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Vibration)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1000,7 +1000,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Vibration)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1009,7 +1009,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Vibration) / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1018,7 +1018,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Vibration) / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1027,7 +1027,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Vibration) / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1036,7 +1036,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Vibration) / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1045,7 +1045,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Vibration) / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1054,7 +1054,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Vibration) / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1063,7 +1063,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Vibration) / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1072,7 +1072,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Vibration) / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1081,7 +1081,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Vibration) / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1090,7 +1090,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Position)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1099,7 +1099,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Position)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1108,7 +1108,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Position)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1117,7 +1117,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Position)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1126,7 +1126,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Position)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1135,7 +1135,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Position)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1144,7 +1144,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Position)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1153,7 +1153,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Position)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1162,7 +1162,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Position) / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1171,7 +1171,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Position) / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1180,7 +1180,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Position) / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1189,7 +1189,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Position) / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1198,7 +1198,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Position) / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1207,7 +1207,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Position) / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1216,7 +1216,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Position) / Metric System",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1226,7 +1226,7 @@ namespace _5580_Signal_Conditioner.Unit
                 }
             );
             // Speed entries have no unit system and are offered in both English and metric lists.
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1235,7 +1235,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Speed)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1244,7 +1244,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Speed)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1253,7 +1253,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Speed)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1262,7 +1262,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Speed)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1271,7 +1271,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Speed)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1280,7 +1280,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Speed)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1289,7 +1289,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Speed)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1298,7 +1298,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Speed)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1307,7 +1307,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Speed)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1316,7 +1316,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Speed)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1325,7 +1325,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Speed)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1334,7 +1334,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description2 = "(Speed)",
                 }
             );
-            CCCCitems.Add(
+            FullScaleRangeItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1346,15 +1346,15 @@ namespace _5580_Signal_Conditioner.Unit
 
             // Only the placeholder "No Filter" entry is built in for each input. Actual filter
             // ranges are read from the database.
-            Ditems.Add(new Itemvalues { InputID = "1", Value = "0", Description = "No Filter" });
-            Ditems.Add(new Itemvalues { InputID = "2", Value = "0", Description = "No Filter" });
-            Ditems.Add(new Itemvalues { InputID = "3", Value = "0", Description = "No Filter" });
+            HighPassFilterItems.Add(new Itemvalues { InputID = "1", Value = "0", Description = "No Filter" });
+            HighPassFilterItems.Add(new Itemvalues { InputID = "2", Value = "0", Description = "No Filter" });
+            HighPassFilterItems.Add(new Itemvalues { InputID = "3", Value = "0", Description = "No Filter" });
 
-            Eitems.Add(new Itemvalues { InputID = "1", Value = "0", Description = "No Filter" });
-            Eitems.Add(new Itemvalues { InputID = "2", Value = "0", Description = "No Filter" });
-            Eitems.Add(new Itemvalues { InputID = "3", Value = "0", Description = "No Filter" });
+            LowPassFilterItems.Add(new Itemvalues { InputID = "1", Value = "0", Description = "No Filter" });
+            LowPassFilterItems.Add(new Itemvalues { InputID = "2", Value = "0", Description = "No Filter" });
+            LowPassFilterItems.Add(new Itemvalues { InputID = "3", Value = "0", Description = "No Filter" });
 
-            FFFitems.Add(
+            SensorOutputItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -1362,7 +1362,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description = "100 mV/ips (3.9 mV/mm/s)",
                 }
             );
-            FFFitems.Add(
+            SensorOutputItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -1370,7 +1370,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description = "105 mV/ips (4.1 mV/mm/s)",
                 }
             );
-            FFFitems.Add(
+            SensorOutputItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -1378,7 +1378,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description = "145 mV/ips (5.7 mV/mm/s)",
                 }
             );
-            FFFitems.Add(
+            SensorOutputItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -1386,7 +1386,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description = "150 mV/ips (5.9 mV/mm/s)",
                 }
             );
-            FFFitems.Add(
+            SensorOutputItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -1394,7 +1394,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description = "200 mV/ips (7.9 mV/mm/s)",
                 }
             );
-            FFFitems.Add(
+            SensorOutputItems.Add(
                 new Itemvalues
                 {
                     InputID = "1",
@@ -1402,7 +1402,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description = "500 mV/ips (19.7 mV/mm/s)",
                 }
             );
-            FFFitems.Add(
+            SensorOutputItems.Add(
                 new Itemvalues
                 {
                     InputID = "2",
@@ -1410,7 +1410,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description = "10 mV/g (1 mV/m/s²)",
                 }
             );
-            FFFitems.Add(
+            SensorOutputItems.Add(
                 new Itemvalues
                 {
                     InputID = "2",
@@ -1418,7 +1418,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description = "25 mV/g (2.55 mV/m/s²)",
                 }
             );
-            FFFitems.Add(
+            SensorOutputItems.Add(
                 new Itemvalues
                 {
                     InputID = "2",
@@ -1426,7 +1426,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description = "50 mV/g (5.10 mV/m/s²)",
                 }
             );
-            FFFitems.Add(
+            SensorOutputItems.Add(
                 new Itemvalues
                 {
                     InputID = "2",
@@ -1439,7 +1439,7 @@ namespace _5580_Signal_Conditioner.Unit
             // under input 2 resolves to "Invalid value".
             if (!VersionManager.LegacyFirmware)
             {
-                FFFitems.Add(
+                SensorOutputItems.Add(
                     new Itemvalues
                     {
                         InputID = "2",
@@ -1450,7 +1450,7 @@ namespace _5580_Signal_Conditioner.Unit
             }
             // The same code "100A" also appears under input 2. Lookups must filter by inputID
             // first to get the intended entry.
-            FFFitems.Add(
+            SensorOutputItems.Add(
                 new Itemvalues
                 {
                     InputID = "4",
@@ -1458,7 +1458,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description = "100 mV/g (10.20 mV/m/s²)",
                 }
             );
-            FFFitems.Add(
+            SensorOutputItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1466,7 +1466,7 @@ namespace _5580_Signal_Conditioner.Unit
                     Description = "100 mV/mil (3.937 mV/um)",
                 }
             );
-            FFFitems.Add(
+            SensorOutputItems.Add(
                 new Itemvalues
                 {
                     InputID = "3",
@@ -1477,15 +1477,15 @@ namespace _5580_Signal_Conditioner.Unit
 
             // Inputs 1 and 2 store "00" while input 3 stores "0". A value lookup over the whole
             // list that matches "0" finds these entries first.
-            GGitems.Add(new Itemvalues { InputID = "1", Value = "00", Description = "0" });
-            GGitems.Add(new Itemvalues { InputID = "2", Value = "00", Description = "0" });
+            PulsesPerRevItems.Add(new Itemvalues { InputID = "1", Value = "00", Description = "0" });
+            PulsesPerRevItems.Add(new Itemvalues { InputID = "2", Value = "00", Description = "0" });
             // Range(0, 101) yields 0 through 100 inclusive, 101 values in all. They are stored
             // without leading zeros, so "7" and not "07".
             Enumerable
                 .ToList(Enumerable.Range(0, 101))
                 .ForEach(n =>
                 {
-                    GGitems.Add(
+                    PulsesPerRevItems.Add(
                         new Itemvalues
                         {
                             InputID = "3",
@@ -1497,21 +1497,21 @@ namespace _5580_Signal_Conditioner.Unit
 
             // These entries have no InputID. Filtering them with InputID.Contains would throw, so
             // they are looked up by Value only.
-            Hitems.Add(
+            HazardousItems.Add(
                 new Itemvalues { Value = "0", Description = "No Hazardous Approval Area" }
             );
-            Hitems.Add(
+            HazardousItems.Add(
                 new Itemvalues { Value = "5", Description = "Multiple Hazardous Area Approvals" }
             );
 
-            Jitems.Add(
+            RelayItems.Add(
                 new Itemvalues
                 {
                     Value = "1",
                     Description = "Solid-state switch (SPST, 100 mA, 120 VAC or 24 VDC)",
                 }
             );
-            Jitems.Add(
+            RelayItems.Add(
                 new Itemvalues
                 {
                     Value = "2",
@@ -1535,7 +1535,7 @@ namespace _5580_Signal_Conditioner.Unit
             var descrip = "";
             try
             {
-                descrip = Bitems.Find(x => x.InputID.Contains(getvalue)).Description;
+                descrip = InputSignalTypeItems.Find(x => x.InputID.Contains(getvalue)).Description;
             }
             catch
             {
@@ -1558,7 +1558,7 @@ namespace _5580_Signal_Conditioner.Unit
 
             try
             {
-                descrip = CCCCitems
+                descrip = FullScaleRangeItems
                     .FindAll(x => x.InputID.Contains(inputID))
                     .Find(x => x.Value.Contains(getvalue))
                     .Description;
@@ -1582,7 +1582,7 @@ namespace _5580_Signal_Conditioner.Unit
 
             try
             {
-                descrip = CCCCitems
+                descrip = FullScaleRangeItems
                     .FindAll(x => x.InputID.Contains(inputID))
                     .Find(x => x.Value.Contains(getvalue))
                     .Description2;
@@ -1718,9 +1718,9 @@ namespace _5580_Signal_Conditioner.Unit
         }
 
         /// <summary>
-        /// Lookup runs against FFFitems by inputID and then by a substring of Value. The same code
-        /// can sit under more than one input, for example "100A" under inputs 2 and 4. The inputID
-        /// filter picks which one is returned.
+        /// Lookup runs against SensorOutputItems by inputID and then by a substring of Value. The
+        /// same code can sit under more than one input, for example "100A" under inputs 2 and 4.
+        /// The inputID filter picks which one is returned.
         /// </summary>
         public string GetSensorOutputDescrip(string inputID, string getvalue)
         {
@@ -1729,7 +1729,7 @@ namespace _5580_Signal_Conditioner.Unit
 
             try
             {
-                descrip = FFFitems
+                descrip = SensorOutputItems
                     .FindAll(x => x.InputID.Contains(inputID))
                     .Find(x => x.Value.Contains(getvalue))
                     .Description;
@@ -1762,12 +1762,12 @@ namespace _5580_Signal_Conditioner.Unit
                 // the not-programmed text without a lookup.
                 if (inputID == "3")
                 {
-                    var getList1 = GGitems.FindAll(x => x.InputID.Contains(inputID));
-                    // The search covers the whole GGitems list in insertion order, and matching is
-                    // by substring. The "00" entries for inputs 1 and 2 come first, so "0" finds
-                    // one of them and yields Description "0". "5" reaches "5" before "50" because
-                    // 0–100 is added in ascending order.
-                    descrip = GGitems.Find(x => x.Value.Contains(getvalue)).Description;
+                    var getList1 = PulsesPerRevItems.FindAll(x => x.InputID.Contains(inputID));
+                    // The search covers the whole PulsesPerRevItems list in insertion order, and
+                    // matching is by substring. The "00" entries for inputs 1 and 2 come first, so
+                    // "0" finds one of them and yields Description "0". "5" reaches "5" before "50"
+                    // because 0–100 is added in ascending order.
+                    descrip = PulsesPerRevItems.Find(x => x.Value.Contains(getvalue)).Description;
                     // A count of 0 means the input measures speed only, so it gets the fuller text
                     // instead of a bare "0".
                     if (descrip == "0")
@@ -1789,8 +1789,8 @@ namespace _5580_Signal_Conditioner.Unit
         }
 
         /// <summary>
-        /// Hitems has no InputID, so the lookup is by substring of Value alone. "0" and "5" are the
-        /// only stored codes.
+        /// HazardousItems has no InputID, so the lookup is by substring of Value alone. "0" and "5"
+        /// are the only stored codes.
         /// </summary>
         public string GetHazardousDescrip(string getvalue)
         {
@@ -1799,7 +1799,7 @@ namespace _5580_Signal_Conditioner.Unit
 
             try
             {
-                descrip = Hitems.Find(x => x.Value.Contains(getvalue)).Description;
+                descrip = HazardousItems.Find(x => x.Value.Contains(getvalue)).Description;
             }
             catch
             {
@@ -1810,7 +1810,7 @@ namespace _5580_Signal_Conditioner.Unit
         }
 
         /// <summary>
-        /// Jitems holds codes "1" and "2" only, matched by substring of Value.
+        /// RelayItems holds codes "1" and "2" only, matched by substring of Value.
         /// </summary>
         public string GetRelayDescrip(string getvalue)
         {
@@ -1819,7 +1819,7 @@ namespace _5580_Signal_Conditioner.Unit
 
             try
             {
-                descrip = Jitems.Find(x => x.Value.Contains(getvalue)).Description;
+                descrip = RelayItems.Find(x => x.Value.Contains(getvalue)).Description;
             }
             catch
             {
@@ -1834,8 +1834,8 @@ namespace _5580_Signal_Conditioner.Unit
 
 
         /// <summary>
-        /// Returns the internal Bitems list itself, not a copy. Adding to or removing from the
-        /// result changes what later lookups on this instance see.
+        /// Returns the internal InputSignalTypeItems list itself, not a copy. Adding to or removing
+        /// from the result changes what later lookups on this instance see.
         /// </summary>
         public List<Itemvalues> GetInputSignalTypeList()
         {
@@ -1843,7 +1843,7 @@ namespace _5580_Signal_Conditioner.Unit
 
             try
             {
-                getList = Bitems;
+                getList = InputSignalTypeItems;
             }
             catch (Exception e)
             {
@@ -1874,7 +1874,7 @@ namespace _5580_Signal_Conditioner.Unit
             metricUnits = UserSettings.MetricUnits;
             try
             {
-                getList = CCCCitems.FindAll(x => x.InputID.Contains(inputID));
+                getList = FullScaleRangeItems.FindAll(x => x.InputID.Contains(inputID));
 
                 if (inputID != "3")
                 {
@@ -1993,8 +1993,8 @@ namespace _5580_Signal_Conditioner.Unit
 
 
         /// <summary>
-        /// Ditems holds only the "No Filter" entry, with Value "0", for each input. Real high-pass
-        /// choices come from the database filter ranges.
+        /// HighPassFilterItems holds only the "No Filter" entry, with Value "0", for each input.
+        /// Real high-pass choices come from the database filter ranges.
         /// </summary>
         public List<Itemvalues> GetHighPassFilterList(string inputID)
         {
@@ -2002,7 +2002,7 @@ namespace _5580_Signal_Conditioner.Unit
 
             try
             {
-                getList = Ditems.FindAll(x => x.InputID.Contains(inputID));
+                getList = HighPassFilterItems.FindAll(x => x.InputID.Contains(inputID));
             }
             catch (Exception e)
             {
@@ -2013,8 +2013,8 @@ namespace _5580_Signal_Conditioner.Unit
         }
 
         /// <summary>
-        /// Eitems holds only the "No Filter" entry, with Value "0", for each input, the same as the
-        /// high-pass table.
+        /// LowPassFilterItems holds only the "No Filter" entry, with Value "0", for each input, the
+        /// same as the high-pass table.
         /// </summary>
         public List<Itemvalues> GetLowPassFilterList(string inputID)
         {
@@ -2022,7 +2022,7 @@ namespace _5580_Signal_Conditioner.Unit
 
             try
             {
-                getList = Eitems.FindAll(x => x.InputID.Contains(inputID));
+                getList = LowPassFilterItems.FindAll(x => x.InputID.Contains(inputID));
             }
             catch (Exception e)
             {
@@ -2042,7 +2042,7 @@ namespace _5580_Signal_Conditioner.Unit
 
             try
             {
-                getList = FFFitems.FindAll(x => x.InputID.Contains(inputID));
+                getList = SensorOutputItems.FindAll(x => x.InputID.Contains(inputID));
             }
             catch (Exception e)
             {
@@ -2062,7 +2062,7 @@ namespace _5580_Signal_Conditioner.Unit
 
             try
             {
-                getList = GGitems.FindAll(x => x.InputID.Contains(inputID));
+                getList = PulsesPerRevItems.FindAll(x => x.InputID.Contains(inputID));
             }
             catch (Exception e)
             {
@@ -2073,7 +2073,7 @@ namespace _5580_Signal_Conditioner.Unit
         }
 
         /// <summary>
-        /// Returns the internal Hitems list itself, so edits by the caller persist on this
+        /// Returns the internal HazardousItems list itself, so edits by the caller persist on this
         /// instance.
         /// </summary>
         public List<Itemvalues> GetHazardousList()
@@ -2082,7 +2082,7 @@ namespace _5580_Signal_Conditioner.Unit
 
             try
             {
-                getList = Hitems;
+                getList = HazardousItems;
             }
             catch (Exception e)
             {
@@ -2093,8 +2093,8 @@ namespace _5580_Signal_Conditioner.Unit
         }
 
         /// <summary>
-        /// The value lookup runs over all Ditems regardless of inputID. Every entry shares Value
-        /// "0", so the first one is returned whenever the value matches.
+        /// The value lookup runs over all HighPassFilterItems regardless of inputID. Every entry
+        /// shares Value "0", so the first one is returned whenever the value matches.
         /// </summary>
         public string GetHighPassFilterDescrip(string inputID, string getvalue)
         {
@@ -2102,8 +2102,8 @@ namespace _5580_Signal_Conditioner.Unit
             var descrip = "";
             try
             {
-                var getList1 = Ditems.FindAll(x => x.InputID.Contains(inputID));
-                descrip = Ditems.Find(x => x.Value.Contains(getvalue)).Description;
+                var getList1 = HighPassFilterItems.FindAll(x => x.InputID.Contains(inputID));
+                descrip = HighPassFilterItems.Find(x => x.Value.Contains(getvalue)).Description;
             }
             catch
             {
@@ -2113,8 +2113,9 @@ namespace _5580_Signal_Conditioner.Unit
         }
 
         /// <summary>
-        /// The value lookup runs over all Eitems regardless of inputID. As with high-pass, every
-        /// entry has Value "0", so the first one is returned whenever the value matches.
+        /// The value lookup runs over all LowPassFilterItems regardless of inputID. As with
+        /// high-pass, every entry has Value "0", so the first one is returned whenever the value
+        /// matches.
         /// </summary>
         public string GetLowPassFilterDescrip(string inputID, string getvalue)
         {
@@ -2123,8 +2124,8 @@ namespace _5580_Signal_Conditioner.Unit
 
             try
             {
-                var getList1 = Eitems.FindAll(x => x.InputID.Contains(inputID));
-                descrip = Eitems.Find(x => x.Value.Contains(getvalue)).Description;
+                var getList1 = LowPassFilterItems.FindAll(x => x.InputID.Contains(inputID));
+                descrip = LowPassFilterItems.Find(x => x.Value.Contains(getvalue)).Description;
             }
             catch
             {
