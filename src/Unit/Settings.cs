@@ -1482,7 +1482,8 @@ namespace _5580_Signal_Conditioner.Unit
             // Range(0, 101) yields 0 through 100 inclusive, 101 values in all. They are stored
             // without leading zeros, so "7" and not "07".
             Enumerable
-                .ToList(Enumerable.Range(0, 101))
+                .Range(0, 101)
+                .ToList()
                 .ForEach(n =>
                 {
                     PulsesPerRevItems.Add(
@@ -1522,7 +1523,7 @@ namespace _5580_Signal_Conditioner.Unit
         }
         #endregion
 
-        #region Get Descriptions by Int'
+        #region Get Descriptions by Int
 
         /// <summary>
         /// Lookup is by substring: the first entry whose InputID contains getvalue wins. An absent
@@ -1553,7 +1554,6 @@ namespace _5580_Signal_Conditioner.Unit
         /// </summary>
         public string GetFSRValRange(string inputID, string getvalue)
         {
-            var getList = new List<Itemvalues>();
             var descrip = "";
 
             try
@@ -1577,7 +1577,6 @@ namespace _5580_Signal_Conditioner.Unit
         /// </summary>
         public string GetFSRMeasurementType(string inputID, string getvalue)
         {
-            var getList = new List<Itemvalues>();
             var descrip = "";
 
             try
@@ -1724,7 +1723,6 @@ namespace _5580_Signal_Conditioner.Unit
         /// </summary>
         public string GetSensorOutputDescrip(string inputID, string getvalue)
         {
-            var getList = new List<Itemvalues>();
             var descrip = "";
 
             try
@@ -1750,11 +1748,10 @@ namespace _5580_Signal_Conditioner.Unit
         /// </summary>
         public string GetPulsesPerRevDescrip(string inputID, string getvalue)
         {
-            var getList = new List<Itemvalues>();
             var descrip = "";
             if (int.Parse(getvalue) < 10)
             {
-                getvalue = int.Parse(getvalue).ToString() ?? "";
+                getvalue = int.Parse(getvalue).ToString();
             }
             try
             {
@@ -1794,7 +1791,6 @@ namespace _5580_Signal_Conditioner.Unit
         /// </summary>
         public string GetHazardousDescrip(string getvalue)
         {
-            var getList = new List<Itemvalues>();
             var descrip = "";
 
             try
@@ -1814,7 +1810,6 @@ namespace _5580_Signal_Conditioner.Unit
         /// </summary>
         public string GetRelayDescrip(string getvalue)
         {
-            var getList = new List<Itemvalues>();
             var descrip = "";
 
             try
@@ -1938,8 +1933,7 @@ namespace _5580_Signal_Conditioner.Unit
                     // Speed ranges have no unit system and are always appended after the
                     // displacement and position entries, whichever unit is chosen.
                     getList3 = getList.FindAll(x => x.Description.Contains("RPM"));
-                    getList = getList2;
-                    getList = Enumerable.ToList(Enumerable.Concat(getList, getList3));
+                    getList = getList2.Concat(getList3).ToList();
                 }
             }
             catch (Exception e)
@@ -2098,7 +2092,6 @@ namespace _5580_Signal_Conditioner.Unit
         /// </summary>
         public string GetHighPassFilterDescrip(string inputID, string getvalue)
         {
-            var getList = new List<Itemvalues>();
             var descrip = "";
             try
             {
@@ -2119,7 +2112,6 @@ namespace _5580_Signal_Conditioner.Unit
         /// </summary>
         public string GetLowPassFilterDescrip(string inputID, string getvalue)
         {
-            var getList = new List<Itemvalues>();
             var descrip = "";
 
             try
