@@ -73,14 +73,14 @@ namespace _5580_Signal_Conditioner.Unit
         {
             // Every argument is inserted verbatim. A value containing spaces or a carriage return
             // would change how the unit splits the command.
-            string sensorInput = $"cath c {channelIn} o {relayOutput} l {thresholdLevel} u {underLevel} n {normallyOpenClosed} t {waitTime}\r";
+            string command = $"cath c {channelIn} o {relayOutput} l {thresholdLevel} u {underLevel} n {normallyOpenClosed} t {waitTime}\r";
             try
             {
                 // Each command is padded with a pause before and after the write, which gives the
                 // unit time between lines. The pause length varies per command, from 100 to 300
                 // ms.
                 Thread.Sleep(200);
-                serialPort.Write(sensorInput);
+                serialPort.Write(command);
                 Thread.Sleep(200);
                 return true;
 
@@ -101,11 +101,11 @@ namespace _5580_Signal_Conditioner.Unit
         /// </summary>
         public bool ChidCommand(SerialPort serialPort, String channelStr, String Digit)
         {
-            string sensorInput = $"chid s {channelStr} i {Digit}\r";
+            string command = $"chid s {channelStr} i {Digit}\r";
             try
             {
                 Thread.Sleep(100);
-                serialPort.Write(sensorInput);
+                serialPort.Write(command);
                 Thread.Sleep(100);
                 return true;
             }
@@ -123,11 +123,11 @@ namespace _5580_Signal_Conditioner.Unit
         /// </summary>
         public bool ConfigurationStatusCommand(SerialPort serialPort, String status)
         {
-            string sensorInput = $"cfgs {status}\r";
+            string command = $"cfgs {status}\r";
             try
             {
                 Thread.Sleep(100);
-                serialPort.Write(sensorInput);
+                serialPort.Write(command);
                 Thread.Sleep(100);
                 return true;
             }
@@ -145,11 +145,11 @@ namespace _5580_Signal_Conditioner.Unit
         /// </summary>
         public bool CnrCommand(SerialPort serialPort, String channelIn, String relaySelected, String notOKStatus)
         {
-            string sensorInput = $"cnr c {channelIn} r {relaySelected} s {notOKStatus}\r";
+            string command = $"cnr c {channelIn} r {relaySelected} s {notOKStatus}\r";
             try
             {
                 Thread.Sleep(200);
-                serialPort.Write(sensorInput);
+                serialPort.Write(command);
                 Thread.Sleep(200);
                 return true;
 
@@ -169,11 +169,11 @@ namespace _5580_Signal_Conditioner.Unit
         /// </summary>
         public bool CrodCommand(SerialPort serialPort, String channelID, String RPatZeroWear, String L1Input, String L2Input)
         {
-            string sensorInput = $"crod c {channelID} z {RPatZeroWear} s {L1Input} l {L2Input}\r";
+            string command = $"crod c {channelID} z {RPatZeroWear} s {L1Input} l {L2Input}\r";
             try
             {
                 Thread.Sleep(150);
-                serialPort.Write(sensorInput);
+                serialPort.Write(command);
                 Thread.Sleep(150);
                 return true;
             }
@@ -194,11 +194,11 @@ namespace _5580_Signal_Conditioner.Unit
         {
             // The checksum is sent as the "c" field and the tap count as "d". The argument order
             // does not match the field order.
-            string sensorInput = $"firc c {CheckSum} d {NumberOfTaps.ToString()} f {FilterSelected} q {QFactor}\r";
+            string command = $"firc c {CheckSum} d {NumberOfTaps.ToString()} f {FilterSelected} q {QFactor}\r";
             try
             {
                 Thread.Sleep(200);
-                serialPort.Write(sensorInput);
+                serialPort.Write(command);
                 Thread.Sleep(200);
                 return true;
             }
@@ -257,11 +257,11 @@ namespace _5580_Signal_Conditioner.Unit
                         // still accepted.
                         if (commandByte <= 128)
                         {
-                            firdCmd = NewMethod2(Lines, firdCmd, line);
+                            firdCmd = AppendTap(Lines, firdCmd, line);
                             line++;
                         }
                     }
-                    firdCmd = NewMethod1(firdCmd);
+                    firdCmd = EndFirdPacket(firdCmd);
 
                     // Each packet begins with "fird" and ends with a carriage return. Tap values
                     // are separated by single spaces.
@@ -284,7 +284,7 @@ namespace _5580_Signal_Conditioner.Unit
         /// <summary>
         /// Terminates a fird packet with a carriage return.
         /// </summary>
-        private static string NewMethod1(string firdCmd)
+        private static string EndFirdPacket(string firdCmd)
         {
             firdCmd += "\r";
             return firdCmd;
@@ -293,7 +293,7 @@ namespace _5580_Signal_Conditioner.Unit
         /// <summary>
         /// Appends one tap value to the packet, preceded by a space.
         /// </summary>
-        private static string NewMethod2(IList<Signal_FilterTaps> Lines, string firdCmd, int line)
+        private static string AppendTap(IList<Signal_FilterTaps> Lines, string firdCmd, int line)
         {
             firdCmd = firdCmd + " " + Lines[line].Value.ToString();
             return firdCmd;
@@ -327,11 +327,11 @@ namespace _5580_Signal_Conditioner.Unit
         /// </summary>
         public bool FPGAFlowCommand(SerialPort serialPort, String FPGARoute, String InputChannel, String ChannelID, String OutputData)
         {
-            string sensorInput = $"flow r {FPGARoute} i {InputChannel} c {ChannelID} o {OutputData}\r";
+            string command = $"flow r {FPGARoute} i {InputChannel} c {ChannelID} o {OutputData}\r";
             try
             {
                 Thread.Sleep(200);
-                serialPort.Write(sensorInput);
+                serialPort.Write(command);
                 Thread.Sleep(200);
                 return true;
             }
@@ -350,11 +350,11 @@ namespace _5580_Signal_Conditioner.Unit
         public bool ImpactSetupCommand(SerialPort serialPort, String channelID, String iperiod, String threshold, String impacts, String rpm)
         {
             
-            string sensorInput = $"imse c {channelID} p {iperiod} t {threshold} m {impacts} r {rpm}\r";
+            string command = $"imse c {channelID} p {iperiod} t {threshold} m {impacts} r {rpm}\r";
             try
             {
                 Thread.Sleep(200);
-                serialPort.Write(sensorInput);
+                serialPort.Write(command);
                 Thread.Sleep(200);
                 return true;
             }
@@ -372,11 +372,11 @@ namespace _5580_Signal_Conditioner.Unit
         /// </summary>
         public bool ImpactSetupCommand(SerialPort serialPort, string channelID, String delta, String muteTime,  String threshold, String impacts, String rpm)
         {
-            string sensorInput = $"imse c {channelID} d {delta} u {muteTime} t {threshold} m {impacts} r {rpm} \r";
+            string command = $"imse c {channelID} d {delta} u {muteTime} t {threshold} m {impacts} r {rpm} \r";
             try
             {
                 Thread.Sleep(200);
-                serialPort.Write(sensorInput);
+                serialPort.Write(command);
                 Thread.Sleep(200);
                 return true;
             }
@@ -395,11 +395,11 @@ namespace _5580_Signal_Conditioner.Unit
         public bool InslCommand(SerialPort serialPort, String channelID, String inputSource)
         {
             
-            string sensorInput = $"insl c {channelID} i {inputSource}\r";
+            string command = $"insl c {channelID} i {inputSource}\r";
             try
             {
                 Thread.Sleep(200);
-                serialPort.Write(sensorInput);
+                serialPort.Write(command);
                 Thread.Sleep(200);
                 return true;
             }
@@ -418,11 +418,11 @@ namespace _5580_Signal_Conditioner.Unit
         public void InvCommand(SerialPort serialPort, String channelID, String directionSelection)
         {
             // directionSelection is written without a field letter, directly after the channel.
-            string sensorInput = $"inv c {channelID} {directionSelection}\r";
+            string command = $"inv c {channelID} {directionSelection}\r";
             try
             {
                 Thread.Sleep(100);
-                serialPort.Write(sensorInput);
+                serialPort.Write(command);
                 Thread.Sleep(100);
             }
             catch (Exception exception)
@@ -437,11 +437,11 @@ namespace _5580_Signal_Conditioner.Unit
         /// </summary>
         public bool LtchCommand(SerialPort serialPort, string channelID, String relayID, String mode)
         {
-            string sensorInput = $"ltch c {channelID} o {relayID} {mode}\r";
+            string command = $"ltch c {channelID} o {relayID} {mode}\r";
             try
             {
                 Thread.Sleep(200);
-                serialPort.Write(sensorInput);
+                serialPort.Write(command);
                 Thread.Sleep(200);
                 return true;
             }
@@ -459,11 +459,11 @@ namespace _5580_Signal_Conditioner.Unit
         /// </summary>
         public bool CrobCommand(SerialPort serialPort, String channel, String sensor, String relay)
         {
-            string sensorInput = $"crob c {channel} s {sensor} r {relay}\r";
+            string command = $"crob c {channel} s {sensor} r {relay}\r";
             try
             {
                 Thread.Sleep(200);
-                serialPort.Write(sensorInput);
+                serialPort.Write(command);
                 Thread.Sleep(200);
                 return true;
 
@@ -485,11 +485,11 @@ namespace _5580_Signal_Conditioner.Unit
         public bool ModlCommand(SerialPort serialPort, String chInput, String firstHalf, String sensorIndriverOut, String pulsesPerRev)
         {
             
-            string sensorInput = $"conf c {chInput} f {firstHalf} s {sensorIndriverOut} p {pulsesPerRev}\r";
+            string command = $"conf c {chInput} f {firstHalf} s {sensorIndriverOut} p {pulsesPerRev}\r";
             try
             {
                 Thread.Sleep(200);
-                serialPort.Write(sensorInput);
+                serialPort.Write(command);
                 Thread.Sleep(200);
                 return true;
             }
@@ -516,12 +516,12 @@ namespace _5580_Signal_Conditioner.Unit
         /// </summary>
         public bool ModlCommand(SerialPort serialPort, String channel, String chCnfg, String inType, String fsr, String bpHi, String bpLow, String snsIn, String puls) 
         {
-            string cmd = $"modl x {channel} a {chCnfg} b {inType} c {fsr} d {bpHi} e {bpLow} f {snsIn} g {puls} \r";     // modl x ch1 a a b 01111 c 00001 d 100000 e 000000 f 1 g 1
+            string command = $"modl x {channel} a {chCnfg} b {inType} c {fsr} d {bpHi} e {bpLow} f {snsIn} g {puls} \r";     // modl x ch1 a a b 01111 c 00001 d 100000 e 000000 f 1 g 1
 
             try
             {
                 Thread.Sleep(200);
-                serialPort.Write(cmd);
+                serialPort.Write(command);
                 Thread.Sleep(200);
                 return true;
             }
@@ -537,12 +537,12 @@ namespace _5580_Signal_Conditioner.Unit
         /// </summary>
         public bool ModlCommand(SerialPort serialPort, String channel, String inType, String fsr, String bpHi, String bpLow, String snsIn, String puls)
         {
-            string cmd = $"modl x {channel} b {inType} c {fsr} d {bpHi} e {bpLow} f {snsIn} g {puls} \r";
+            string command = $"modl x {channel} b {inType} c {fsr} d {bpHi} e {bpLow} f {snsIn} g {puls} \r";
 
             try
             {
                 Thread.Sleep(200);
-                serialPort.Write(cmd);
+                serialPort.Write(command);
                 Thread.Sleep(200);
                 return true;
             }
@@ -561,11 +561,11 @@ namespace _5580_Signal_Conditioner.Unit
         public bool OuslCommand(SerialPort serialPort, String channelID, String outputSource)
         {
             
-            string sensorInput = $"ousl c {channelID} o {outputSource}\r";
+            string command = $"ousl c {channelID} o {outputSource}\r";
             try
             {
                 Thread.Sleep(200);
-                serialPort.Write(sensorInput);
+                serialPort.Write(command);
                 Thread.Sleep(200);
                 return true;
             }
@@ -582,11 +582,11 @@ namespace _5580_Signal_Conditioner.Unit
         /// </summary>
         public bool ProcCommand(SerialPort serialPort, String streamFlow, String inputRange, String outputRange, String calculationMode)
         {
-            string sensorInput = $"proc s {streamFlow} i {inputRange} o {outputRange} m {calculationMode}\r";
+            string command = $"proc s {streamFlow} i {inputRange} o {outputRange} m {calculationMode}\r";
             try
             {
                 Thread.Sleep(300);
-                serialPort.Write(sensorInput);
+                serialPort.Write(command);
                 Thread.Sleep(300);
                 return true;
             }
@@ -603,11 +603,11 @@ namespace _5580_Signal_Conditioner.Unit
         /// </summary>
         public bool RotaCommand(SerialPort serialPort, int directionValue)
         {
-            string RotaCmd = $"rota d {directionValue}\r";
+            string command = $"rota d {directionValue}\r";
             try
             {
                 Thread.Sleep(100);
-                serialPort.Write(RotaCmd);
+                serialPort.Write(command);
                 Thread.Sleep(100);
                 return true;
             }
@@ -624,12 +624,12 @@ namespace _5580_Signal_Conditioner.Unit
         /// </summary>
         public bool RodDropEnableCommand(SerialPort serialPort, String channelID, String mode)
         {
-            string sensorInput = $"rode c {channelID} s {mode}\r";
+            string command = $"rode c {channelID} s {mode}\r";
 
             try
             {
                 Thread.Sleep(100);
-                serialPort.Write(sensorInput);
+                serialPort.Write(command);
                 Thread.Sleep(100);
                 return true;
             }
@@ -646,11 +646,11 @@ namespace _5580_Signal_Conditioner.Unit
         /// </summary>
         public bool SmodCommand(SerialPort serialPort, Int32 sensorMode)
         {
-            string smodCmd = $"smod s {sensorMode.ToString()}\r";
+            string command = $"smod s {sensorMode.ToString()}\r";
             try
             {
                 Thread.Sleep(100);
-                serialPort.Write(smodCmd);
+                serialPort.Write(command);
                 Thread.Sleep(100);
                 return true;
             }
@@ -667,11 +667,11 @@ namespace _5580_Signal_Conditioner.Unit
         public bool SnpwCommand(SerialPort serialPort, String channelID, String powerMode)
         {
             
-            string sensorInput = $"snpw c {channelID} p {powerMode}\r";
+            string command = $"snpw c {channelID} p {powerMode}\r";
             try
             {
                 Thread.Sleep(200);
-                serialPort.Write(sensorInput);
+                serialPort.Write(command);
                 Thread.Sleep(200);
                 return true;
             }
@@ -689,11 +689,11 @@ namespace _5580_Signal_Conditioner.Unit
         /// </summary>
         public bool StudCommand(SerialPort serialPort, String delayTime)
         {
-            string sensorInput = "stud s " + delayTime + "\r";
+            string command = "stud s " + delayTime + "\r";
             try
             {
                 Thread.Sleep(200);
-                serialPort.Write(sensorInput);
+                serialPort.Write(command);
                 Thread.Sleep(200);
                 return true;
 
@@ -714,11 +714,11 @@ namespace _5580_Signal_Conditioner.Unit
         public bool SpeedCommand(SerialPort serialPort, UnitConfig unit)
         {
             
-            string sensorInput = $"sped c {unit.DeviceChannelID} r {unit.RPM} k {unit.Keyways} h {unit.Hysteresis}\r";
+            string command = $"sped c {unit.DeviceChannelID} r {unit.RPM} k {unit.Keyways} h {unit.Hysteresis}\r";
             try
             {
                 Thread.Sleep(250);
-                serialPort.Write(sensorInput);
+                serialPort.Write(command);
                 Thread.Sleep(250);
                 return true;
             }
@@ -884,11 +884,9 @@ namespace _5580_Signal_Conditioner.Unit
 
                 if (commandSuccessful)
                 {
-                    var ipC = "";
-                    ipC = Channel.InputSource;
                     // The output select is sent before the impact override below, so it always
                     // uses the channel's own input source.
-                    commandSuccessful = OuslCommand(serialPort, Channel.DeviceChannelID, ipC);
+                    commandSuccessful = OuslCommand(serialPort, Channel.DeviceChannelID, Channel.InputSource);
                 }
                 else
                 {
