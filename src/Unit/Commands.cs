@@ -781,7 +781,7 @@ namespace _5580_Signal_Conditioner.Unit
                                 modelUpdated = ModlCommand(serialPort, Channel.DeviceChannelID, 
                                     selectedInputsDictCH1["chConfig"], selectedInputsDictCH1["inSignal"], selectedInputsDictCH1["fsRange"], selectedInputsDictCH1["bpHigh"], selectedInputsDictCH1["bpLow"], selectedInputsDictCH1["sensIn"], selectedInputsDictCH1["pulseRev"]);
                             }
-                            catch (Exception e)
+                            catch (Exception)
                             {
                                 modelUpdated = ModlCommand(serialPort, Channel.DeviceChannelID,
                                     MainWindow.ConfigDictCH1["chConfig"], MainWindow.ConfigDictCH1["inSignal"], MainWindow.ConfigDictCH1["fsRange"], MainWindow.ConfigDictCH1["bpHigh"], MainWindow.ConfigDictCH1["bpLow"], MainWindow.ConfigDictCH1["sensIn"], MainWindow.ConfigDictCH1["pulseRev"]);
@@ -794,7 +794,7 @@ namespace _5580_Signal_Conditioner.Unit
                                 modelUpdated = ModlCommand(serialPort, Channel.DeviceChannelID,
                                     selectedInputsDictCH2["inSignal"], selectedInputsDictCH2["fsRange"], selectedInputsDictCH2["bpHigh"], selectedInputsDictCH2["bpLow"], selectedInputsDictCH2["sensIn"], selectedInputsDictCH2["pulseRev"]);
                             }
-                            catch (Exception e)
+                            catch (Exception)
                             {
                                 modelUpdated = ModlCommand(serialPort, Channel.DeviceChannelID,
                                     MainWindow.ConfigDictCH2["inSignal"], MainWindow.ConfigDictCH2["fsRange"], MainWindow.ConfigDictCH2["bpHigh"], MainWindow.ConfigDictCH2["bpLow"], MainWindow.ConfigDictCH2["sensIn"], MainWindow.ConfigDictCH2["pulseRev"]);
@@ -808,8 +808,7 @@ namespace _5580_Signal_Conditioner.Unit
                 {
                     // Rod-drop is disabled as part of every channel configuration. Rod-drop is set
                     // up separately through InitiateRodDropCommands.
-                    var commandStr = "d";
-                    commandSuccessful = RodDropEnableCommand(serialPort, Channel.DeviceChannelID, commandStr);
+                    commandSuccessful = RodDropEnableCommand(serialPort, Channel.DeviceChannelID, "d");
                 }
                 else
                 {
