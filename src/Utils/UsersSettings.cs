@@ -164,7 +164,7 @@ namespace _5580_Signal_Conditioner.Utils
             // "(Integrated)" is dropped from the unit, e.g. "in/s (Integrated)" becomes "in/s".
             unit = unit.Contains("(Integrated)") ? unit.Replace("(Integrated)", "").Trim() : unit.Trim();
 
-            return (startRange, endRange, unit); ;
+            return (startRange, endRange, unit);
         }
 
         public static string ConvertToSeconds(string ms)
@@ -196,13 +196,13 @@ namespace _5580_Signal_Conditioner.Utils
 
             try
             {
-                // Despite the names, these flags are true when the text parsed, and false when it
-                // is empty or not a number.
-                bool alertLevelEmpty = double.TryParse(alertLevel, out double alert);
-                bool dangerLevelEmpty = double.TryParse(dangerLevel, out double danger);
-                bool alertDelayEmpty = double.TryParse(alertDelay, out double alertDelayDub);
-                bool dangerDelayEmpty = double.TryParse(dangerDelay, out double dangerDelayDub);
-                if (!alertDelayEmpty || !dangerDelayEmpty)
+                // These flags are true when the text parsed, and false when it is empty or not a
+                // number.
+                bool alertLevelParsed = double.TryParse(alertLevel, out double alert);
+                bool dangerLevelParsed = double.TryParse(dangerLevel, out double danger);
+                bool alertDelayParsed = double.TryParse(alertDelay, out double alertDelayDub);
+                bool dangerDelayParsed = double.TryParse(dangerDelay, out double dangerDelayDub);
+                if (!alertDelayParsed || !dangerDelayParsed)
                 {
                     msgEnd = $"{chnlTag}:\nTime delay must be between 1 - 300 seconds.";
                     tag = "Time Delay";
@@ -221,9 +221,9 @@ namespace _5580_Signal_Conditioner.Utils
                 // one pair.
                 if (sigCond.HasPositionProbe())
                 {
-                    bool alertUnderEmpty = double.TryParse(alertUnder, out double alertUnderDub);
-                    bool dangerUnderEmpty = double.TryParse(dangerUnder, out double dangerUnderDub);
-                    if (!alertUnderEmpty || !dangerUnderEmpty)
+                    bool alertUnderParsed = double.TryParse(alertUnder, out double alertUnderDub);
+                    bool dangerUnderParsed = double.TryParse(dangerUnder, out double dangerUnderDub);
+                    if (!alertUnderParsed || !dangerUnderParsed)
                     {
                         msgEnd = $"{chnlTag}:\nAlert or danger cannot be empty.";
                         tag = "Relay Inputs";
@@ -312,7 +312,7 @@ namespace _5580_Signal_Conditioner.Utils
                     {
                         // Emptiness is checked only on this path; elsewhere an unparsed level is
                         // treated as 0.
-                        if (!alertLevelEmpty || !dangerLevelEmpty)
+                        if (!alertLevelParsed || !dangerLevelParsed)
                         {
                             msgEnd = $"{chnlTag}:\nAlert or danger cannot be empty.";
                             tag = "Relay Inputs";
