@@ -141,7 +141,7 @@ namespace _5580_Signal_Conditioner.Unit
             {
                 // The key is built from the range as "start-end"; a range not in this list leaves
                 // the result at 0.
-                switch (string.Format($"{_sigCond.RangeStart}-{_sigCond.RangeEnd}"))
+                switch ($"{_sigCond.RangeStart}-{_sigCond.RangeEnd}")
                 {
                     case "30-70":
                         // Each case maps the value linearly to the percentage of the span, e.g.
@@ -228,31 +228,30 @@ namespace _5580_Signal_Conditioner.Unit
                 nominalValue = (_sigCond.RangeEnd - _sigCond.RangeStart) * (double.Parse(relayValue) / 100);
             }
 
-            var signalConditioner = _sigCond;
             double relayValueField;
             // The branch order matters: rod drop comes first, then position, then speed. Only the
             // later branches reach the proximity and impact checks.
-            if (signalConditioner.RodDrop.Enabled)
+            if (_sigCond.RodDrop.Enabled)
             {
                 // Some Relay Setters might require a negative or positive value.
-                relayValueField = -Math.Round(_sigCond.RodDrop.HalfScaleRange - (nominalValue + signalConditioner.RangeStart));
+                relayValueField = -Math.Round(_sigCond.RodDrop.HalfScaleRange - (nominalValue + _sigCond.RangeStart));
             }
-            else if (signalConditioner.HasPositionProbe())
+            else if (_sigCond.HasPositionProbe())
             {
                 // Position values are shifted by the range start, e.g. range 20-80 at 50% gives
                 // 50.
-                relayValueField = Math.Round(nominalValue + signalConditioner.RangeStart);
+                relayValueField = Math.Round(nominalValue + _sigCond.RangeStart);
             }
-            else if (signalConditioner.HasSpeedProbe())
+            else if (_sigCond.HasSpeedProbe())
             {
                 // Rounded to a whole RPM after the start is added, so 15.9 + 20 gives 36.
-                relayValueField = Math.Round(nominalValue + signalConditioner.RangeStart, 0);
+                relayValueField = Math.Round(nominalValue + _sigCond.RangeStart, 0);
             }
-            else if (signalConditioner.ProximityInput() || (!signalConditioner.ProximityInput() && !signalConditioner.Impact.Enabled))
+            else if (_sigCond.ProximityInput() || (!_sigCond.ProximityInput() && !_sigCond.Impact.Enabled))
             {
                 relayValueField = nominalValue;
             }
-            else if (!signalConditioner.ProximityInput() && signalConditioner.Impact.Enabled)
+            else if (!_sigCond.ProximityInput() && _sigCond.Impact.Enabled)
             {
                 // Uses the raw percentage string, not the scaled nominal value.
                 relayValueField = ConfigUtils.ConvertToImpactValue(relayValue);

@@ -91,7 +91,7 @@ namespace _5580_Signal_Conditioner.Unit
                 }
                 catch (Exception)
                 {
-                    Console.WriteLine(string.Format($"RodDrop {MethodBase.GetCurrentMethod().Name} is null, returning 0."));
+                    Console.WriteLine($"RodDrop {MethodBase.GetCurrentMethod().Name} is null, returning 0.");
                     return 0;
                 }
             }
@@ -108,11 +108,11 @@ namespace _5580_Signal_Conditioner.Unit
         public (string, string, string, string) CalculateAlarmLevels(string alertInput, string dangerInput, string alertUnderInput, string dangerUnderInput)
         {
             // Over levels go up from mid-scale, e.g. input 10, ratio 2 and mid 50 give 55.
-            string alertALevelField = string.Format($"{Math.Round(double.Parse(alertInput) / Ratio) + HalfScaleRange}");
-            string dangerALevelField = string.Format($"{Math.Round(double.Parse(dangerInput) / Ratio) + HalfScaleRange}");
+            string alertALevelField = $"{Math.Round(double.Parse(alertInput) / Ratio) + HalfScaleRange}";
+            string dangerALevelField = $"{Math.Round(double.Parse(dangerInput) / Ratio) + HalfScaleRange}";
             // Under levels use the absolute input, so they always sit at or below mid-scale.
-            string alertUALevelField = string.Format($"{HalfScaleRange - Math.Round(Math.Abs(double.Parse(alertUnderInput) / Ratio))}");
-            string dangerUALevelField = string.Format($"{HalfScaleRange - Math.Round(Math.Abs(double.Parse(dangerUnderInput) / Ratio))}");
+            string alertUALevelField = $"{HalfScaleRange - Math.Round(Math.Abs(double.Parse(alertUnderInput) / Ratio))}";
+            string dangerUALevelField = $"{HalfScaleRange - Math.Round(Math.Abs(double.Parse(dangerUnderInput) / Ratio))}";
             return (alertALevelField, dangerALevelField, alertUALevelField, dangerUALevelField);
         }
 
@@ -336,10 +336,10 @@ namespace _5580_Signal_Conditioner.Unit
                 double multiplier = double.Parse(SensorOutput) * 0.001; // 200 = 0.2
                 // Uses the inputs passed in rather than the stored properties; the result is not
                 // rounded, unlike Calculated.
-                double result = (MidRangeFS + System.Math.Abs(double.Parse(RPInput))) / multiplier * (double.Parse(L2Input) / double.Parse(L1Input));
-                Console.WriteLine(string.Format($"RDValue from RDCalculated - {result}"));
-                Console.WriteLine(string.Format($"Calculated value from Calculated - {Calculated}"));
-                Console.WriteLine(string.Format($"ZeroWearRP From Class - {RPZeroWear}"));
+                double result = (MidRangeFS + Math.Abs(double.Parse(RPInput))) / multiplier * (double.Parse(L2Input) / double.Parse(L1Input));
+                Console.WriteLine($"RDValue from RDCalculated - {result}");
+                Console.WriteLine($"Calculated value from Calculated - {Calculated}");
+                Console.WriteLine($"ZeroWearRP From Class - {RPZeroWear}");
                 return result.ToString();
             }
             catch
