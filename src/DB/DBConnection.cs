@@ -62,7 +62,7 @@ using System.Collections.Generic;
         /// </summary>
         public void GetFilterTaps(UnitConfig Channel, Signal_FilterRange SelectedFilter)
         {
-            var filterId = int.Parse(SelectedFilter.ID.ToString());
+            var filterId = SelectedFilter.ID;
             Channel.listFilterTapFIR1.Clear();
             Channel.listFilterTapFIR2.Clear();
 
@@ -79,7 +79,7 @@ using System.Collections.Generic;
                     {
                         if (item.FilterId == filterId)
                         {
-                            double RangeToFilterId = double.Parse(item.ID.ToString());
+                            double RangeToFilterId = item.ID;
                             Channel.Decimation = SelectedFilter.Decimation.ToString();
                             // The two checks are independent, so a Description that contains both
                             // FIR1 and FIR2 fills both sets of taps.

@@ -156,8 +156,7 @@ namespace _5580_Signal_Conditioner.Unit
                     case "ch1":
                         return $"{DeviceType}-{ChannelID}-{InputID}-{FullScaleID}-{HighPassID}-{LowPassID}-{SensorOutputID}-{PulseID}-{HazardousID}-{RelayID}";
                     case "ch2":
-                        return $"{DeviceType}" + "-" + $"{InputID}" + "-" + $"{FullScaleID}" + "-" + $"{HighPassID}" + "-" + $"{LowPassID}" + "-" + $"{SensorOutputID}"
-                        + "-" + $"{PulseID}";
+                        return $"{DeviceType}-{InputID}-{FullScaleID}-{HighPassID}-{LowPassID}-{SensorOutputID}-{PulseID}";
                     default:
                         return "";
                 }
@@ -175,7 +174,7 @@ namespace _5580_Signal_Conditioner.Unit
         /// <summary>
         /// The parts are joined with no separators.
         /// </summary>
-        public string SetModel(string inputSignal, string inputFSR, string filter1, string filter2) => $"{ChannelID}" + $"{inputSignal}" + $"{inputFSR}" + $"{filter1}" + $"{filter2}";
+        public string SetModel(string inputSignal, string inputFSR, string filter1, string filter2) => $"{ChannelID}{inputSignal}{inputFSR}{filter1}{filter2}";
 
         public bool AccelerometerInput() => InputID == "2";
 

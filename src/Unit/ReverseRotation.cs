@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using _5580_Signal_Conditioner.Utils;
 
 namespace _5580_Signal_Conditioner.Unit
@@ -46,7 +45,7 @@ namespace _5580_Signal_Conditioner.Unit
         {
             // Only these full-scale IDs count as RPM ranges; the match is exact and
             // case-sensitive.
-            string[] rpmFullScale = new List<string>() { "501P", "202P", "362P", "402P" }.ToArray();
+            string[] rpmFullScale = { "501P", "202P", "362P", "402P" };
             return Array.Exists(rpmFullScale, element => element == _sigCond.FullScaleID);
         }
     }

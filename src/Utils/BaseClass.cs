@@ -16,7 +16,7 @@ namespace _5580_Signal_Conditioner.Utils
         private string[] OutputInfo(object obj)
         {
             var type = obj.GetType();
-            List<string> oInfo = new List<string>() { $"{type.Name ?? ""}", "-------" };
+            List<string> oInfo = new List<string>() { type.Name, "-------" };
 
             var items = type.GetProperties();
             foreach (var x in items)
