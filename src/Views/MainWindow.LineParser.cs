@@ -179,9 +179,9 @@ namespace _5580_Signal_Conditioner.Views
             // end becomes -2 and Substring throws.
             if (completeLine.Contains("FIA1TAPS: "))
             {
-                string wF = "FIA1TAPS: ";
-                int start = completeLine.IndexOf(wF, 0);
-                start += wF.Length;
+                string label = "FIA1TAPS: ";
+                int start = completeLine.IndexOf(label, 0);
+                start += label.Length;
                 int end = completeLine.IndexOf("FIA1CKSM: ") - 1;
 
                 SignalConditionerCH1.Filter.FIA1Taps = completeLine.Substring(start, end - start).Trim();
@@ -189,9 +189,9 @@ namespace _5580_Signal_Conditioner.Views
 
             if (completeLine.Contains("FIA1CKSM: "))
             {
-                string wF = "FIA1CKSM: ";
-                int start = completeLine.IndexOf(wF, 0);
-                start += wF.Length;
+                string label = "FIA1CKSM: ";
+                int start = completeLine.IndexOf(label, 0);
+                start += label.Length;
                 int end = completeLine.IndexOf("FIA2TAPS: ") - 1;
 
                 SignalConditionerCH1.Filter.FIA1CheckSum = completeLine.Substring(start, end - start).Trim();
@@ -199,9 +199,9 @@ namespace _5580_Signal_Conditioner.Views
 
             if (completeLine.Contains("FIA2TAPS: "))
             {
-                string wF = "FIA2TAPS: ";
-                int start = completeLine.IndexOf(wF, 0);
-                start += wF.Length;
+                string label = "FIA2TAPS: ";
+                int start = completeLine.IndexOf(label, 0);
+                start += label.Length;
                 int end = completeLine.IndexOf("FIA2CKSM: ") - 1;
 
                 SignalConditionerCH1.Filter.FIA2Taps = completeLine.Substring(start, end - start).Trim();
@@ -211,18 +211,18 @@ namespace _5580_Signal_Conditioner.Views
             // "\r".
             if (completeLine.Contains("FIA2CKSM: "))
             {
-                string wF = "FIA2CKSM: ";
-                int start = completeLine.IndexOf(wF, 0);
-                start += wF.Length;
+                string label = "FIA2CKSM: ";
+                int start = completeLine.IndexOf(label, 0);
+                start += label.Length;
 
                 SignalConditionerCH1.Filter.FIA2CheckSum = completeLine.Substring(start).Trim();
             }
 
             if (completeLine.Contains("FIB1TAPS: "))
             {
-                string wF = "FIB1TAPS: ";
-                int start = completeLine.IndexOf(wF, 0);
-                start += wF.Length;
+                string label = "FIB1TAPS: ";
+                int start = completeLine.IndexOf(label, 0);
+                start += label.Length;
                 int end = completeLine.IndexOf("FIB1CKSM: ") - 1;
 
                 SignalConditionerCH2.Filter.FIB1Taps = completeLine.Substring(start, end - start).Trim();
@@ -230,9 +230,9 @@ namespace _5580_Signal_Conditioner.Views
 
             if (completeLine.Contains("FIB1CKSM: "))
             {
-                string wF = "FIB1CKSM: ";
-                int start = completeLine.IndexOf(wF, 0);
-                start += wF.Length;
+                string label = "FIB1CKSM: ";
+                int start = completeLine.IndexOf(label, 0);
+                start += label.Length;
                 int end = completeLine.IndexOf("FIB2TAPS: ") - 1;
 
                 SignalConditionerCH2.Filter.FIB1CheckSum = completeLine.Substring(start, end - start).Trim();
@@ -240,9 +240,9 @@ namespace _5580_Signal_Conditioner.Views
 
             if (completeLine.Contains("FIB2TAPS: "))
             {
-                string wF = "FIB2TAPS: ";
-                int start = completeLine.IndexOf(wF, 0);
-                start += wF.Length;
+                string label = "FIB2TAPS: ";
+                int start = completeLine.IndexOf(label, 0);
+                start += label.Length;
                 int end = completeLine.IndexOf("FIB2CKSM: ") - 1;
 
                 SignalConditionerCH2.Filter.FIB2Taps = completeLine.Substring(start, end - start).Trim();
@@ -250,9 +250,9 @@ namespace _5580_Signal_Conditioner.Views
 
             if (completeLine.Contains("FIB2CKSM: "))
             {
-                string wF = "FIB2CKSM: ";
-                int start = completeLine.IndexOf(wF, 0);
-                start += wF.Length;
+                string label = "FIB2CKSM: ";
+                int start = completeLine.IndexOf(label, 0);
+                start += label.Length;
 
                 SignalConditionerCH2.Filter.FIB2CheckSum = completeLine.Substring(start).Trim();
             }
@@ -276,9 +276,9 @@ namespace _5580_Signal_Conditioner.Views
             // MaxEvents, Threshold, RPM. Each value is cut one character before the next label.
             if (completeLine.Contains("Threshold1: "))
             {
-                string wF = "Threshold1: ";
-                int start = completeLine.IndexOf(wF, 0);
-                start += wF.Length;
+                string label = "Threshold1: ";
+                int start = completeLine.IndexOf(label, 0);
+                start += label.Length;
                 int end = completeLine.IndexOf("RPM1: ") - 1;
 
                 SignalConditionerCH1.Impact.Threshold = completeLine.Substring(start, end - start).Trim();
@@ -295,9 +295,9 @@ namespace _5580_Signal_Conditioner.Views
 
             if (completeLine.Contains("CycleTime1: "))
             {
-                string wF = "CycleTime1: ";
-                int start = completeLine.IndexOf(wF, 0);
-                start += wF.Length;
+                string label = "CycleTime1: ";
+                int start = completeLine.IndexOf(label, 0);
+                start += label.Length;
                 int end = completeLine.IndexOf("Delta1: ") - 1;
 
                 SignalConditionerCH1.Impact.CycleTime = completeLine.Substring(start, end - start).Trim();
@@ -305,9 +305,9 @@ namespace _5580_Signal_Conditioner.Views
 
             if (completeLine.Contains("BlankTime1: "))
             {
-                string wF = "BlankTime1: ";
-                int start = completeLine.IndexOf(wF, 0);
-                start += wF.Length;
+                string label = "BlankTime1: ";
+                int start = completeLine.IndexOf(label, 0);
+                start += label.Length;
                 int end = completeLine.IndexOf("CycleTime1: ") - 1;
 
                 SignalConditionerCH1.Impact.BlankTime = completeLine.Substring(start, end - start).Trim();
@@ -315,9 +315,9 @@ namespace _5580_Signal_Conditioner.Views
 
             if (completeLine.Contains("Delta1: "))
             {
-                string wF = "Delta1: ";
-                int start = completeLine.IndexOf(wF, 0);
-                start += wF.Length;
+                string label = "Delta1: ";
+                int start = completeLine.IndexOf(label, 0);
+                start += label.Length;
                 int end = completeLine.IndexOf("MaxEvents1: ") - 1;
 
                 SignalConditionerCH1.Impact.Delta = completeLine.Substring(start, end - start).Trim();
@@ -325,9 +325,9 @@ namespace _5580_Signal_Conditioner.Views
 
             if (completeLine.Contains("MaxEvents1: "))
             {
-                string wF = "MaxEvents1: ";
-                int start = completeLine.IndexOf(wF, 0);
-                start += wF.Length;
+                string label = "MaxEvents1: ";
+                int start = completeLine.IndexOf(label, 0);
+                start += label.Length;
                 int end = completeLine.IndexOf("Threshold1: ") - 1;
 
                 SignalConditionerCH1.Impact.MaxEvents = completeLine.Substring(start, end - start).Trim();
@@ -361,9 +361,9 @@ namespace _5580_Signal_Conditioner.Views
 
             if (completeLine.Contains("CycleTime2: "))
             {
-                string wF = "CycleTime2: ";
-                int start = completeLine.IndexOf(wF, 0);
-                start += wF.Length;
+                string label = "CycleTime2: ";
+                int start = completeLine.IndexOf(label, 0);
+                start += label.Length;
                 int end = completeLine.IndexOf("Delta2: ") - 1;
 
                 SignalConditionerCH2.Impact.CycleTime = completeLine.Substring(start, end - start).Trim();
@@ -371,9 +371,9 @@ namespace _5580_Signal_Conditioner.Views
 
             if (completeLine.Contains("BlankTime2: "))
             {
-                string wF = "BlankTime2: ";
-                int start = completeLine.IndexOf(wF, 0);
-                start += wF.Length;
+                string label = "BlankTime2: ";
+                int start = completeLine.IndexOf(label, 0);
+                start += label.Length;
                 int end = completeLine.IndexOf("CycleTime2: ") - 1;
 
                 SignalConditionerCH2.Impact.BlankTime = completeLine.Substring(start, end - start).Trim();
@@ -381,9 +381,9 @@ namespace _5580_Signal_Conditioner.Views
 
             if (completeLine.Contains("Delta2: "))
             {
-                string wF = "Delta2: ";
-                int start = completeLine.IndexOf(wF, 0);
-                start += wF.Length;
+                string label = "Delta2: ";
+                int start = completeLine.IndexOf(label, 0);
+                start += label.Length;
                 int end = completeLine.IndexOf("MaxEvents2: ") - 1;
 
                 SignalConditionerCH2.Impact.Delta = completeLine.Substring(start, end - start).Trim();
@@ -391,9 +391,9 @@ namespace _5580_Signal_Conditioner.Views
 
             if (completeLine.Contains("MaxEvents2: "))
             {
-                string wF = "MaxEvents2: ";
-                int start = completeLine.IndexOf(wF, 0);
-                start += wF.Length;
+                string label = "MaxEvents2: ";
+                int start = completeLine.IndexOf(label, 0);
+                start += label.Length;
                 int end = completeLine.IndexOf("Threshold2: ") - 1;
 
                 SignalConditionerCH2.Impact.MaxEvents = completeLine.Substring(start, end - start).Trim();
@@ -401,9 +401,9 @@ namespace _5580_Signal_Conditioner.Views
 
             if (completeLine.Contains("RotationDir: "))
             {
-                string wF = "RotationDir: ";
-                int start = completeLine.IndexOf(wF, 0);
-                start += wF.Length;
+                string label = "RotationDir: ";
+                int start = completeLine.IndexOf(label, 0);
+                start += label.Length;
                 int end = completeLine.IndexOf("RotationPulseThreshold: ") - 1;
 
                 // The unit sends one rotation direction, and it is copied to both channels.

@@ -547,18 +547,18 @@ namespace _5580_Signal_Conditioner.Views
             }
             UpdateSILCheckboxes(SignalConditionerCH1.UnitSettings.SILDevice);
             Console.WriteLine("\n-------CH1-------");
-            Console.WriteLine((object)SignalConditionerCH1);
+            Console.WriteLine(SignalConditionerCH1);
             // On legacy firmware, channel 2 is printed only when channel 1's code allows a second
             // channel. On newer firmware it is always printed.
             if (Utils.VersionManager.LegacyFirmware && SignalConditionerCH2.CH2Compatible())
             {
                 Console.WriteLine("\n-------CH2-------");
-                Console.WriteLine((object)SignalConditionerCH2);
+                Console.WriteLine(SignalConditionerCH2);
             }
             else if (!Utils.VersionManager.LegacyFirmware)
             {
                 Console.WriteLine("\n-------CH2-------");
-                Console.WriteLine((object)SignalConditionerCH2);
+                Console.WriteLine(SignalConditionerCH2);
             }
 
             return true;

@@ -444,7 +444,7 @@ namespace _5580_Signal_Conditioner.Views
         {
 
             //Get 2 decimal float if specified; only for non-speed probe inputs
-            var numarionFlag = VersionManager.RelaysTwoDecimalPlaces && !sigCond.HasSpeedProbe() ? "F2" : "";
+            var decimalFormat = VersionManager.RelaysTwoDecimalPlaces && !sigCond.HasSpeedProbe() ? "F2" : "";
 
             //Populate GUI Boxes
             TextBlock alertunderline = null;
@@ -518,29 +518,29 @@ namespace _5580_Signal_Conditioner.Views
             // thresholds.
             if (sigCond.RodDrop.Enabled)
             {
-                alertboxdropdown.Text = sigCond.RodDrop.AlertRDValue.ToString(numarionFlag);
-                dangerboxdropdown.Text = sigCond.RodDrop.DangerRDValue.ToString(numarionFlag);
-                alertunderboxdropdown.Text = sigCond.RodDrop.UnderAlertRDValue.ToString(numarionFlag);
-                dangerunderboxdropdown.Text = sigCond.RodDrop.UnderDangerRDValue.ToString(numarionFlag);
+                alertboxdropdown.Text = sigCond.RodDrop.AlertRDValue.ToString(decimalFormat);
+                dangerboxdropdown.Text = sigCond.RodDrop.DangerRDValue.ToString(decimalFormat);
+                alertunderboxdropdown.Text = sigCond.RodDrop.UnderAlertRDValue.ToString(decimalFormat);
+                dangerunderboxdropdown.Text = sigCond.RodDrop.UnderDangerRDValue.ToString(decimalFormat);
 
-                alertbox.Text = $"{underline}{sigCond.RodDrop.AlertRDValue.ToString(numarionFlag)} {units}";
-                dangerbox.Text = $"{underline}{sigCond.RodDrop.DangerRDValue.ToString(numarionFlag)} {units}";
-                alertunderline.Text = $"{showUnderline}{sigCond.RodDrop.UnderAlertRDValue.ToString(numarionFlag)} {units}";
-                dangerunderline.Text = $"{showUnderline}{sigCond.RodDrop.UnderDangerRDValue.ToString(numarionFlag)} {units}";
+                alertbox.Text = $"{underline}{sigCond.RodDrop.AlertRDValue.ToString(decimalFormat)} {units}";
+                dangerbox.Text = $"{underline}{sigCond.RodDrop.DangerRDValue.ToString(decimalFormat)} {units}";
+                alertunderline.Text = $"{showUnderline}{sigCond.RodDrop.UnderAlertRDValue.ToString(decimalFormat)} {units}";
+                dangerunderline.Text = $"{showUnderline}{sigCond.RodDrop.UnderDangerRDValue.ToString(decimalFormat)} {units}";
             }
             else
             {
                 // Thresholds are stored as strings and reparsed for formatting, so a non-numeric
                 // value here throws.
-                alertboxdropdown.Text = double.Parse(sigCond.Relay.AlertThresholdValue).ToString(numarionFlag);
-                dangerboxdropdown.Text = double.Parse(sigCond.Relay.DangerThresholdValue).ToString(numarionFlag);
-                alertunderboxdropdown.Text = double.Parse(sigCond.Relay.AlertUnderThresholdValue).ToString(numarionFlag);
-                dangerunderboxdropdown.Text = double.Parse(sigCond.Relay.DangerUnderThresholdValue).ToString(numarionFlag);
+                alertboxdropdown.Text = double.Parse(sigCond.Relay.AlertThresholdValue).ToString(decimalFormat);
+                dangerboxdropdown.Text = double.Parse(sigCond.Relay.DangerThresholdValue).ToString(decimalFormat);
+                alertunderboxdropdown.Text = double.Parse(sigCond.Relay.AlertUnderThresholdValue).ToString(decimalFormat);
+                dangerunderboxdropdown.Text = double.Parse(sigCond.Relay.DangerUnderThresholdValue).ToString(decimalFormat);
 
-                alertbox.Text = $"{underline}{double.Parse(sigCond.Relay.AlertThresholdValue).ToString(numarionFlag)} {units}";
-                dangerbox.Text = $"{underline}{double.Parse(sigCond.Relay.DangerThresholdValue).ToString(numarionFlag)} {units}";
-                alertunderline.Text = $"{showUnderline}{double.Parse(sigCond.Relay.AlertUnderThresholdValue).ToString(numarionFlag)} {units}";
-                dangerunderline.Text = $"{showUnderline}{double.Parse(sigCond.Relay.DangerUnderThresholdValue).ToString(numarionFlag)} {units}";
+                alertbox.Text = $"{underline}{double.Parse(sigCond.Relay.AlertThresholdValue).ToString(decimalFormat)} {units}";
+                dangerbox.Text = $"{underline}{double.Parse(sigCond.Relay.DangerThresholdValue).ToString(decimalFormat)} {units}";
+                alertunderline.Text = $"{showUnderline}{double.Parse(sigCond.Relay.AlertUnderThresholdValue).ToString(decimalFormat)} {units}";
+                dangerunderline.Text = $"{showUnderline}{double.Parse(sigCond.Relay.DangerUnderThresholdValue).ToString(decimalFormat)} {units}";
             }
             // Delays are stored in hundredths of a second. ConvertToSeconds turns "300" back into
             // seconds for display.

@@ -14,7 +14,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using walk = _5580_Signal_Conditioner.Unit.NormevexUnit;
 using Unit = _5580_Signal_Conditioner.Unit;
 using static _5580_Signal_Conditioner.Utils.UISetter;
 
@@ -25,7 +24,7 @@ namespace _5580_Signal_Conditioner.Views
     /// </summary>
     public partial class MainWindow : Window, INotifyPropertyChanged
     {
-        void RodDropEnableChannel(walk sigCond)
+        void RodDropEnableChannel(NormevexUnit sigCond)
         {
             RadioButton radioBtnRD = null;
             TextBlock calcCHRD = null;
@@ -111,7 +110,7 @@ namespace _5580_Signal_Conditioner.Views
             RodDropEnableChannel(SignalConditionerCH2);
         }
 
-        void RodDropUpdateChannel(walk sigCond)
+        void RodDropUpdateChannel(NormevexUnit sigCond)
         {
             if (RodDropUpdateSend(sigCond, true))
             {
@@ -148,7 +147,7 @@ namespace _5580_Signal_Conditioner.Views
             RodDropGUIEnabled(SignalConditionerCH2, false);
         }
 
-        void RodDropGUIEnabled(walk sigCond, bool enable)
+        void RodDropGUIEnabled(NormevexUnit sigCond, bool enable)
         {
             Brush fColor = enable ? Brushes.Black : Brushes.Gray;
             Brush bColor = enable ? Brushes.White : Brushes.LightGray;
@@ -205,7 +204,7 @@ namespace _5580_Signal_Conditioner.Views
             }
         }
 
-        void RodDropClear(walk sigCond)
+        void RodDropClear(NormevexUnit sigCond)
         {
             switch (sigCond.Channel)
             {
@@ -220,7 +219,7 @@ namespace _5580_Signal_Conditioner.Views
             }
         }
 
-        void RelayTabEnableRodDropText(walk sigCond, bool enable)
+        void RelayTabEnableRodDropText(NormevexUnit sigCond, bool enable)
         {
             TextBlock ARodDropText = null;
             TextBlock DRodDropText = null;
