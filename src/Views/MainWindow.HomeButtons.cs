@@ -43,7 +43,7 @@ namespace _5580_Signal_Conditioner.Views
             {
                 SetNAChannelText(_CH2);
                 Channel2ConfigurationLabel.Text = "Channel 2 Configuration";
-                channel2EnabledBox.Fill = (Brush)UISetter.SetColor("#696969");
+                channel2EnabledBox.Fill = UISetter.SetColor(UISetter.UIColors.DIMGRAY);
             }
 
             directionShowMsgCh1 = false;

@@ -588,7 +588,7 @@ namespace _5580_Signal_Conditioner.Views
         {
             if (SimulationMode)
             {
-                var defaultColor = UISetter.SetColor("#FFABABD3");
+                var defaultColor = UISetter.SetColor(UISetter.UIColors.LAVENDER);
                 thresholdInputTextBox.Text = "300";
                 rpmInputTextBox.Text = "3000";
                 thresholdInputTextBox.BorderBrush = defaultColor;
@@ -661,7 +661,7 @@ namespace _5580_Signal_Conditioner.Views
         private void ThresholdInputHelper(NormevexUnit sigCond)
         {
             var red = Brushes.Orange;
-            var defaultColor = UISetter.SetColor("#FFABABD3");
+            var defaultColor = UISetter.SetColor(UISetter.UIColors.LAVENDER);
             TextBox thresholdInputTextBox = null;
             TextBox currentThresholdInputTextBox = null;
             switch (sigCond.Channel)
@@ -751,7 +751,7 @@ namespace _5580_Signal_Conditioner.Views
             try
             {
                 var red = Brushes.Orange;
-                var defaultColor = UISetter.SetColor("#FFABABD3");
+                var defaultColor = UISetter.SetColor(UISetter.UIColors.LAVENDER);
 
                 rpmInputText = rpmInputTextBox.Text;
                 cycleTimeTextBox.Text = sigCond.Impact.ImpactCycleTime(rpmInputTextBox.Text);

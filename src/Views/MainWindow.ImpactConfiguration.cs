@@ -546,7 +546,7 @@ namespace _5580_Signal_Conditioner.Views
             resetTimeCH1.Text = "";
             currentThresholdCH1.Text = "";
             // The border colour is restored along with the cleared fields.
-            currentThresholdCH1.BorderBrush = UISetter.SetColor("#FFABABD3");
+            currentThresholdCH1.BorderBrush = UISetter.SetColor(UISetter.UIColors.LAVENDER);
             iradioBtnCH1.IsChecked = false;
         }
         private void ImpactDisableInfoCH2()
@@ -559,7 +559,7 @@ namespace _5580_Signal_Conditioner.Views
             cycleTimeCH2.Text = "";
             resetTimeCH2.Text = "";
             currentThresholdCH2.Text = "";
-            currentThresholdCH2.BorderBrush = UISetter.SetColor("#FFABABD3");
+            currentThresholdCH2.BorderBrush = UISetter.SetColor(UISetter.UIColors.LAVENDER);
             iradioBtnCH2.IsChecked = false;
         }
 
@@ -740,7 +740,7 @@ namespace _5580_Signal_Conditioner.Views
                 PeakValue = -1;                                                 // Reset to -1 so that next time the get pk button is clicked this loop will execute
             }
             // Green marks that a peak value has been displayed.
-            peakButton.Background = UISetter.SetColor("#53d453");
+            peakButton.Background = UISetter.SetColor(UISetter.UIColors.GREEN);
             peakButton.IsEnabled = true;
         }
 

@@ -281,14 +281,14 @@ namespace _5580_Signal_Conditioner.Views
                         PopulateChannel(_CH2);
                         Channel2.Visibility = Visibility.Visible;
                         channelTwoEnabledText.Text = string.Format("Channel {0} Enabled", SignalConditionerCH2.CustomChannelID);
-                        channel2EnabledBox.Fill = Utils.UISetter.SetColor("#53d453");
+                        channel2EnabledBox.Fill = Utils.UISetter.SetColor(Utils.UISetter.UIColors.GREEN);
                         channelsIn.Text = DualSensorConfig == 1 ? "One Channel In, Two Channels Out" : "Two Channels In";
                     }
                     else
                     {
                         channelsIn.Text = "One Channel In";
                         channelTwoEnabledText.Text = "Channel 2 Disabled";
-                        channel2EnabledBox.Fill = Utils.UISetter.SetColor("#696969");
+                        channel2EnabledBox.Fill = Utils.UISetter.SetColor(Utils.UISetter.UIColors.DIMGRAY);
                         Channel2.Visibility = Visibility.Hidden;
 
                     }

@@ -972,7 +972,7 @@ namespace _5580_Signal_Conditioner.Views
                 RetrievingModelNumber(ModelNoCH1, ModelNoCH2);
 
                 txtConnectionStatus.Text = "Simulation Mode";
-                EllipseIndicator.Fill = UISetter.SetColor("#53d453");
+                EllipseIndicator.Fill = UISetter.SetColor(UISetter.UIColors.GREEN);
             }
             else
             {
@@ -995,7 +995,7 @@ namespace _5580_Signal_Conditioner.Views
                 RelayClearCheckBoxes();
                 DisableButtons();
                 txtConnectionStatus.Text = "Not Connected";
-                EllipseIndicator.Fill = UISetter.SetColor("#f51b1b");
+                EllipseIndicator.Fill = UISetter.SetColor(UISetter.UIColors.RED);
                 // Runs last, after the buttons and status for the disconnected state have been
                 // set.
                 SetApptoDefault();

@@ -257,21 +257,21 @@ namespace _5580_Signal_Conditioner.Views
         {
             Brush fColor = enable ? Brushes.Black : Brushes.Gray;
 
-            rrDirectionBox.Background = enable ? UISetter.SetColor("#f5ca58") : Brushes.LightGray;
+            rrDirectionBox.Background = enable ? UISetter.SetColor(UISetter.UIColors.METRIXYELLOW) : Brushes.LightGray;
             rrDirectionSelect.Foreground = fColor;
             rrDirectionText.Foreground = fColor;
             rrCWText.Foreground = fColor;
             rrCCWText.Foreground = fColor;
             rrDirectionSelect.IsEnabled = enable;
 
-            rrProbeAngleBox.Background = enable ? UISetter.SetColor("#f5ca58") : Brushes.LightGray;
+            rrProbeAngleBox.Background = enable ? UISetter.SetColor(UISetter.UIColors.METRIXYELLOW) : Brushes.LightGray;
             rrProbeAngleSlider.Foreground = fColor;
             rrProbeAngleText.Foreground = fColor;
             rrProbeAngleSliderText.Foreground = fColor;
             rrProbeAngleTextNote.Foreground = fColor;
             rrProbeAngleSlider.IsEnabled = enable;
 
-            rrButtonBox.Background = enable ? UISetter.SetColor("#f5ca58") : Brushes.LightGray;
+            rrButtonBox.Background = enable ? UISetter.SetColor(UISetter.UIColors.METRIXYELLOW) : Brushes.LightGray;
             btnEnableRR.Foreground = fColor;
             btnEnableRR.IsEnabled = enable;
 
@@ -316,7 +316,7 @@ namespace _5580_Signal_Conditioner.Views
         {
             direction4_20CH1.IsEnabled = true;
 
-            ch1DirectionBox.Background = UISetter.SetColor("#f5ca58");
+            ch1DirectionBox.Background = UISetter.SetColor(UISetter.UIColors.METRIXYELLOW);
             direction4_20CH1.Foreground = Brushes.Black;
             directionCH1Text.Foreground = Brushes.Black;
 
@@ -336,7 +336,7 @@ namespace _5580_Signal_Conditioner.Views
         {
             direction4_20CH2.IsEnabled = true;
 
-            ch2DirectionBox.Background = UISetter.SetColor("#f5ca58");
+            ch2DirectionBox.Background = UISetter.SetColor(UISetter.UIColors.METRIXYELLOW);
             direction4_20CH2.Foreground = Brushes.Black;
             directionCH2Text.Foreground = Brushes.Black;
 

@@ -216,7 +216,7 @@ namespace _5580_Signal_Conditioner.Views
                         if (SimulationMode)
                         {
                             txtConnectionStatus.Text = "Simulation Mode";
-                            EllipseIndicator.Fill = UISetter.SetColor("#53d453");
+                            EllipseIndicator.Fill = UISetter.SetColor(UISetter.UIColors.GREEN);
                         }
                         break;
                 }
@@ -233,11 +233,11 @@ namespace _5580_Signal_Conditioner.Views
             {
                 case "Connected":
                     txtConnectionStatus.Text = status;
-                    EllipseIndicator.Fill = UISetter.SetColor("#53d453");
+                    EllipseIndicator.Fill = UISetter.SetColor(UISetter.UIColors.GREEN);
                     break;
                 case "Not Connected":
                     txtConnectionStatus.Text = status;
-                    EllipseIndicator.Fill = UISetter.SetColor("#f51b1b");
+                    EllipseIndicator.Fill = UISetter.SetColor(UISetter.UIColors.RED);
                     break;
             }
         }
