@@ -125,7 +125,7 @@ namespace _5580_Signal_Conditioner.Views
             await Task.Delay(msDelay);
         }
 
-        private void EnableTabsH(bool mode)
+        private void EnableTabsExceptHome(bool mode)
         {
             if (mode == true)//Enabled
             {
@@ -393,7 +393,7 @@ namespace _5580_Signal_Conditioner.Views
         //Simply reads all of the data from the unit.
         private async void BtnRefresh_Click(object sender, RoutedEventArgs e)
         {
-            EnableTabsH(false);
+            EnableTabsExceptHome(false);
             btnRefresh.IsEnabled = false;            
             DisableButtons();//disable buttons to prevent sending commands when the app is still updating
             btnSimulation.IsEnabled = false;
@@ -483,7 +483,7 @@ namespace _5580_Signal_Conditioner.Views
             btnChangeConfig.IsEnabled = !SignalConditionerCH1.RR.Enabled;
             btnChangeConfig.Foreground = SignalConditionerCH1.RR.Enabled ? Brushes.Gray : Brushes.Black;
             btnRefresh.IsEnabled = true;
-            EnableTabsH(true);
+            EnableTabsExceptHome(true);
         }
     }
 }

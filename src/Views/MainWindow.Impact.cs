@@ -25,7 +25,7 @@ namespace _5580_Signal_Conditioner.Views
         {
             // Tabs and impact radio buttons stay locked while the unit is being configured. The
             // cancel paths below unlock them again before returning.
-            DisableTabsI(false);
+            EnableTabsExceptImpact(false);
             EnableImpactRadioButtons(SignalConditionerCH1, false);
             if (!SignalConditionerCH1.Impact.Checked)
             {
@@ -47,7 +47,7 @@ namespace _5580_Signal_Conditioner.Views
                             iradioBtnCH1.IsChecked = false;
                             SignalConditionerCH1.Impact.Checked = false;
                             EnableImpactRadioButtons(SignalConditionerCH1, true);
-                            DisableTabsI(true);
+                            EnableTabsExceptImpact(true);
                             return;
                     }
                     // If the factory full-scale range already qualifies as an impact range, it is
@@ -67,7 +67,7 @@ namespace _5580_Signal_Conditioner.Views
                             iradioBtnCH1.IsChecked = false;
                             SignalConditionerCH1.Impact.Checked = false;
                             EnableImpactRadioButtons(SignalConditionerCH1, true);
-                            DisableTabsI(true);
+                            EnableTabsExceptImpact(true);
                             return;
                         }
                         // The range sent to the unit is the selection with every "I" character
@@ -137,7 +137,7 @@ namespace _5580_Signal_Conditioner.Views
                 }
                 else
                 {
-                    DisableTabsI(true);
+                    EnableTabsExceptImpact(true);
                     InProgressImpactInfo(SignalConditionerCH1, true);
                     EnableImpactInfo(SignalConditionerCH1);
                     ImpactPopulateInfoSimulation(_CH1);
@@ -177,7 +177,7 @@ namespace _5580_Signal_Conditioner.Views
                             impactProgressBar.Visibility = Visibility.Hidden;
                             InProgressImpactInfo(SignalConditionerCH1, true);
                             EnableImpactRadioButtons(SignalConditionerCH1, true);
-                            DisableTabsI(true);
+                            EnableTabsExceptImpact(true);
                             return;
                         }
                         impactProgressBar.Value = 100;
@@ -197,7 +197,7 @@ namespace _5580_Signal_Conditioner.Views
                         SignalConditionerCH1.Impact.Checked = true;
                         iradioBtnCH1.IsChecked = true;
                         EnableImpactRadioButtons(SignalConditionerCH1, true);
-                        DisableTabsI(true);
+                        EnableTabsExceptImpact(true);
                         return;
                     }
                 }
@@ -209,7 +209,7 @@ namespace _5580_Signal_Conditioner.Views
             // Common exit for the paths that do not return early: unlock the UI and reload the
             // displayed values.
             EnableImpactRadioButtons(SignalConditionerCH1, true);
-            DisableTabsI(true);
+            EnableTabsExceptImpact(true);
             BtnRefresh_Click(this, new RoutedEventArgs());
         }
         #endregion
@@ -220,7 +220,7 @@ namespace _5580_Signal_Conditioner.Views
         {
             // Same flow as channel 1. The differences are the channel 2 header visibility and the
             // dual-sensor input routing.
-            DisableTabsI(false);
+            EnableTabsExceptImpact(false);
             EnableImpactRadioButtons(SignalConditionerCH2, false);
 
             // Impact is not checked; Configure Impact settings
@@ -242,7 +242,7 @@ namespace _5580_Signal_Conditioner.Views
                             SignalConditionerCH2.Impact.Checked = false;
                             iradioBtnCH2.IsChecked = false;
                             EnableImpactRadioButtons(SignalConditionerCH2, true);
-                            DisableTabsI(true);
+                            EnableTabsExceptImpact(true);
                             Channel2HeaderHome.Visibility = Visibility.Hidden;
                             return;
                     }
@@ -259,7 +259,7 @@ namespace _5580_Signal_Conditioner.Views
                             iradioBtnCH2.IsChecked = false;
                             SignalConditionerCH2.Impact.Checked = false;
                             EnableImpactRadioButtons(SignalConditionerCH2, true);
-                            DisableTabsI(true);
+                            EnableTabsExceptImpact(true);
                             return;                            
                         }
                         type = sensorSelect.GetSensorSelection().Replace("I", "");
@@ -336,7 +336,7 @@ namespace _5580_Signal_Conditioner.Views
                 }
                 else
                 {
-                    DisableTabsI(true);
+                    EnableTabsExceptImpact(true);
                     InProgressImpactInfo(SignalConditionerCH2, true);
                     EnableImpactInfo(SignalConditionerCH2);
                     ImpactPopulateInfoSimulation(_CH2);
@@ -381,7 +381,7 @@ namespace _5580_Signal_Conditioner.Views
                             impactProgressBar.Visibility = Visibility.Hidden;
                             InProgressImpactInfo(SignalConditionerCH2, true);
                             EnableImpactRadioButtons(SignalConditionerCH2, true);
-                            DisableTabsI(true);
+                            EnableTabsExceptImpact(true);
                             return;
                         }
                         impactProgressBar.Value = 100;
@@ -401,7 +401,7 @@ namespace _5580_Signal_Conditioner.Views
                         SignalConditionerCH2.Impact.Checked = true;
                         iradioBtnCH2.IsChecked = true;
                         EnableImpactRadioButtons(SignalConditionerCH2, true);
-                        DisableTabsI(true);
+                        EnableTabsExceptImpact(true);
                         return;
                     }
 
@@ -410,7 +410,7 @@ namespace _5580_Signal_Conditioner.Views
                 ImpactDisableInfoCH2();
             }
             EnableImpactRadioButtons(SignalConditionerCH2, true);
-            DisableTabsI(true);
+            EnableTabsExceptImpact(true);
             BtnRefresh_Click(this, new RoutedEventArgs());
         }
         #endregion
@@ -424,7 +424,7 @@ namespace _5580_Signal_Conditioner.Views
         {
             UserSettings.UserPassword = false;
 
-            DisableTabsI(false);
+            EnableTabsExceptImpact(false);
             EnableImpactRadioButtons(SignalConditionerCH1, false);
             InProgressImpactInfo(SignalConditionerCH1, false);
             if (!SimulationMode)
@@ -463,7 +463,7 @@ namespace _5580_Signal_Conditioner.Views
                     {
                         MessageBox.Show("Error: Retrieving configuration failed.\nPlease send settings again", "Impact Settings", MessageBoxButton.OK, MessageBoxImage.Information);
                         impactProgressBar.Visibility = Visibility.Hidden;
-                        DisableTabsI(true);
+                        EnableTabsExceptImpact(true);
                         EnableImpactRadioButtons(SignalConditionerCH1, true);
                         InProgressImpactInfo(SignalConditionerCH1, true);
                         return;
@@ -488,7 +488,7 @@ namespace _5580_Signal_Conditioner.Views
             }
             // Runs after both live and simulated sends to unlock the UI and reset the peak button
             // colour.
-            DisableTabsI(true);
+            EnableTabsExceptImpact(true);
             EnableImpactRadioButtons(SignalConditionerCH1, true);
             InProgressImpactInfo(SignalConditionerCH1, true);
             btnGetPkCH1.Background = Brushes.Gainsboro;
@@ -505,7 +505,7 @@ namespace _5580_Signal_Conditioner.Views
         {
             UserSettings.UserPassword = false;
 
-            DisableTabsI(false);
+            EnableTabsExceptImpact(false);
             EnableImpactRadioButtons(SignalConditionerCH2, false);
             InProgressImpactInfo(SignalConditionerCH2, false);
             if (!SimulationMode)
@@ -551,7 +551,7 @@ namespace _5580_Signal_Conditioner.Views
                     {
                         MessageBox.Show("Error: Retrieving configuration failed.\nPlease send settings again", "Impact Settings", MessageBoxButton.OK, MessageBoxImage.Information);
                         impactProgressBar.Visibility = Visibility.Hidden;
-                        DisableTabsI(true);
+                        EnableTabsExceptImpact(true);
                         EnableImpactRadioButtons(SignalConditionerCH2, true);
                         InProgressImpactInfo(SignalConditionerCH2, true);
                         return;
@@ -570,7 +570,7 @@ namespace _5580_Signal_Conditioner.Views
             {
                 MessageBox.Show("Impact settings would be sent to a connected unit.", "Simulation Mode - Impact Settings - CH2", MessageBoxButton.OK, MessageBoxImage.Information);
             }
-            DisableTabsI(true);
+            EnableTabsExceptImpact(true);
             EnableImpactRadioButtons(SignalConditionerCH2, true);
             InProgressImpactInfo(SignalConditionerCH2, true);
             btnGetPkCH2.Background = Brushes.Gainsboro;

@@ -756,7 +756,7 @@ namespace _5580_Signal_Conditioner.Views
         /// <summary>
         /// Enables or disables the home, switch, rod drop and advanced settings tabs
         /// </summary>
-        private void DisableTabsI(bool mode)
+        private void EnableTabsExceptImpact(bool mode)
         {
             // The home, switch, rod drop and advanced settings tabs are always switched together.
             if (mode)

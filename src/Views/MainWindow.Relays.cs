@@ -273,7 +273,7 @@ namespace _5580_Signal_Conditioner.Views
         {
             // Tabs and relay controls are locked while the worker runs, so settings cannot change
             // mid-send. They are unlocked again at the end of this method on every path.
-            EnableTabsR(false);
+            EnableTabsExceptRelay(false);
             RelayBorder.IsEnabled = false;
             btnSendRelaySettings.IsEnabled = false;
             FailSafe.IsEnabled = false;
@@ -354,7 +354,7 @@ namespace _5580_Signal_Conditioner.Views
             NotFailSafe.IsEnabled = true;
             RelayBorder.IsEnabled = true;
             btnStartupDelay.IsEnabled = true;
-            EnableTabsR(true);
+            EnableTabsExceptRelay(true);
         }
 
         // relay radios 
@@ -802,7 +802,7 @@ namespace _5580_Signal_Conditioner.Views
         /// <summary>
         /// Locks or unlocks the other tabs as a group during a relay send.
         /// </summary>
-        private void EnableTabsR(bool mode)
+        private void EnableTabsExceptRelay(bool mode)
         {
             if (mode)
             {

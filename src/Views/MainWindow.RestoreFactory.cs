@@ -660,7 +660,7 @@ namespace _5580_Signal_Conditioner.Views
         private async void BtnRFConfig_Click(object sender, RoutedEventArgs e)
         {
             RestoreFactoryMode = true;
-            EnableTabsH(false);
+            EnableTabsExceptHome(false);
             btnRFConfig.IsEnabled = false;
             btnConnect.IsEnabled = false;
             btnChangeConfig.IsEnabled = false;
@@ -858,7 +858,7 @@ namespace _5580_Signal_Conditioner.Views
             btnChangeConfig.IsEnabled = true;
             btnRefresh.IsEnabled = true;
             btnSimulation.IsEnabled = true;
-            EnableTabsH(true);
+            EnableTabsExceptHome(true);
             RestoreFactoryMode = false;
 
             // The restore-end code above re-enables Connect; in simulation mode it must stay
