@@ -57,8 +57,8 @@ namespace _5580_Signal_Conditioner.Views
                     Modelno5580Ch1 = modelNo1.Substring(0, 12) + modNo + "-" + fsr + "-" + hazUnits;
                     // The relay character is taken from the last character of the raw channel-2
                     // string before it is reshaped. It is also set when channel 2 is not parsed.
-                    string sgIsConnected = modelNo2.Substring(modelNo2.Length - 1, 1);
-                    SignalConditionerCH2.RelayID = sgIsConnected;
+                    string relayCharacter = modelNo2.Substring(modelNo2.Length - 1, 1);
+                    SignalConditionerCH2.RelayID = relayCharacter;
                     // Only channel codes "2" and "3" have a second channel to parse. For any other
                     // code, the raw channel-2 string is stored unchanged.
                     if (modelNo1.Substring(0, 1) == "2" || modelNo1.Substring(0, 1) == "3")
@@ -86,7 +86,7 @@ namespace _5580_Signal_Conditioner.Views
                                     fsrCH2 = "0" + fsrCH2;
                             // The channel-2 string ends with the relay character, not a
                             // hazardous-area character as channel 1 does.
-                            Modelno5580Ch2 = modelNo2.Substring(0, 10) + modNoCH2 + "-" + fsrCH2 + "-" + sgIsConnected;
+                            Modelno5580Ch2 = modelNo2.Substring(0, 10) + modNoCH2 + "-" + fsrCH2 + "-" + relayCharacter;
                         }
                         else
                         {
@@ -190,8 +190,8 @@ namespace _5580_Signal_Conditioner.Views
                 // Channel 1 is decoded as soon as its string is rebuilt. ChannelOneConfig reads
                 // Modelno5580Ch1 on legacy firmware.
                 ChannelOneConfig();
-                string sgIsConnected = modelNo2.Substring(modelNo2.Length - 1, 1);
-                SignalConditionerCH2.RelayID = sgIsConnected;
+                string relayCharacter = modelNo2.Substring(modelNo2.Length - 1, 1);
+                SignalConditionerCH2.RelayID = relayCharacter;
                 if (modelNo1.Substring(0, 1) == "2" || modelNo1.Substring(0, 1) == "3")
                 {
                     modelNo2 = modelNo2.Insert(1, "-");
@@ -207,7 +207,7 @@ namespace _5580_Signal_Conditioner.Views
                     if (fsrCH2.Length < 2)
                         while (fsrCH2.Length < 2)
                             fsrCH2 = "0" + fsrCH2;
-                    Modelno5580Ch2 = modelNo2.Substring(0, 10) + modNoCH2 + "-" + fsrCH2 + "-" + sgIsConnected;
+                    Modelno5580Ch2 = modelNo2.Substring(0, 10) + modNoCH2 + "-" + fsrCH2 + "-" + relayCharacter;
                     ChannelTwoConfig();
                 }
             }
