@@ -74,8 +74,8 @@ namespace _5580_Signal_Conditioner.Views
                         while (CH2Scalen2 == null && WaitFlag) { }
                         aTimer.Stop();
                         aTimer.Dispose();
-                        double scale_ = double.Parse(CH2Scalen2) * 100000;
-                        Ch2ScaleInfo.Text = scale_.ToString();
+                        double scaleReadBack = double.Parse(CH2Scalen2) * 100000;
+                        Ch2ScaleInfo.Text = scaleReadBack.ToString();
                         System.Threading.Thread.Sleep(100);
 
                         // After the new scale is written the unit must be power cycled. The port

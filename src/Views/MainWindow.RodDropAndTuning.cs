@@ -620,8 +620,8 @@ namespace _5580_Signal_Conditioner.Views
             btnCh1SetSCale.IsEnabled = true;
 
             //currents scale values float * 100000
-            double TunningCh1ScaleInfo = double.Parse(CH1Scalen2) * 100000d;
-            Ch1ScaleInfo.Text = $"{TunningCh1ScaleInfo}";
+            double scaleReadBack = double.Parse(CH1Scalen2) * 100000d;
+            Ch1ScaleInfo.Text = $"{scaleReadBack}";
 
             //new input text box ready to accept new value
             ch1ScaleInputText.Text = "";
@@ -695,7 +695,7 @@ namespace _5580_Signal_Conditioner.Views
                 }
                 else
                 {
-                    decimal decimalString;
+                    decimal newScale;
 
                     // convert to decimal for large numbers
                     if (scaleToSend.ToString().Contains("E"))
@@ -703,11 +703,11 @@ namespace _5580_Signal_Conditioner.Views
                         // Doubles this large or small print in exponent form, which decimal.Parse
                         // rejects under its default style, so NumberStyles.Float is needed here.
                         // For example, an input of 1 gives 1E-05 and would throw without it.
-                        decimalString = decimal.Parse(scaleToSend.ToString(), System.Globalization.NumberStyles.Float);
+                        newScale = decimal.Parse(scaleToSend.ToString(), System.Globalization.NumberStyles.Float);
                     }
                     else
                     {
-                        decimalString = decimal.Parse(scaleToSend.ToString());
+                        newScale = decimal.Parse(scaleToSend.ToString());
                     }
 
                     // Any exception from the password step, the serial writes or parsing the reply
@@ -722,7 +722,7 @@ namespace _5580_Signal_Conditioner.Views
                             // Sends the scale as a decimal string so it never goes out in exponent
                             // form, with a point whatever the locale. The command prefix is fixed
                             // for channel 1.
-                            SerialPort.Write("fcal c ch1 a 5 e " + decimalString.ToString(System.Globalization.CultureInfo.InvariantCulture) + "\r");
+                            SerialPort.Write("fcal c ch1 a 5 e " + newScale.ToString(System.Globalization.CultureInfo.InvariantCulture) + "\r");
                             System.Threading.Thread.Sleep(200);
 
                             //recap information back to user
@@ -743,9 +743,9 @@ namespace _5580_Signal_Conditioner.Views
                             } //wait for echo back
                             aTimer.Stop();
                             aTimer.Dispose();
-                            double TunningCh1ScaleInfo = double.Parse(CH1Scalen2) * 100000d;
+                            double scaleReadBack = double.Parse(CH1Scalen2) * 100000d;
 
-                            Ch1ScaleInfo.Text = $"{TunningCh1ScaleInfo}";
+                            Ch1ScaleInfo.Text = $"{scaleReadBack}";
 
                             System.Threading.Thread.Sleep(100);
 
