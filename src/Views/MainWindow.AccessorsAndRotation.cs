@@ -129,7 +129,7 @@ namespace _5580_Signal_Conditioner.Views
 
         #endregion
 
-        #region Public Mathods
+        #region Public Methods
 
         public static string GetSavedPassword() => UserSettings.SavedPassword;
 

@@ -510,7 +510,7 @@ namespace _5580_Signal_Conditioner.Views
             InProgressImpactInfo(SignalConditionerCH2, false);
             if (!SimulationMode)
             {
-                var iChann2 = new UnitConfig(_CH2, "str2", _CH1, "off", "b")
+                var impactChannel2 = new UnitConfig(_CH2, "str2", _CH1, "off", "b")
                 {
                     Keyways = "00",
                     RPM = rpmInputTextCH2.Text,
@@ -521,19 +521,19 @@ namespace _5580_Signal_Conditioner.Views
                 };
                 if (DualSensorConfig == 1)
                 {
-                    iChann2.InputChannel = _CH1;
+                    impactChannel2.InputChannel = _CH1;
                 }
                 else
                 {
-                    iChann2.PowerMode = "pwon";
-                    iChann2.InputChannel = _CH2;
+                    impactChannel2.PowerMode = "pwon";
+                    impactChannel2.InputChannel = _CH2;
                 }
                 impactProgressBar.Value = 0;
                 impactProgressBar.Visibility = Visibility.Visible;
                 var impactprogress = new Progress<int>(i => { impactProgressBar.Value = i; });
                 await Task.Run(() =>
                 {
-                    ImpactConfiguration(impactprogress, true, iChann2);
+                    ImpactConfiguration(impactprogress, true, impactChannel2);
                 });
 
                 if (!_impactSet)
