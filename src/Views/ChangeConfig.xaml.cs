@@ -46,7 +46,7 @@ namespace _5580_Signal_Conditioner.Views
         public static bool SimulationAccess { get; set; } = false;
 
         //ComboBox Datasources
-        private List<Itemvalues> CCCitemsTemp;
+        private List<Itemvalues> FullScaleRangeItemsShown;
         private readonly IList<Signal_FilterRange> FilterRangeList;
         public static bool Chann2_sw { get; set; } = false;
 
@@ -87,12 +87,12 @@ namespace _5580_Signal_Conditioner.Views
         private readonly ButtonCheckSetterDel setRadioButtonCheckStatus = Dels.setRadioButtonCheckStatus;
 
         //ComboBox Datasources
-        private List<Itemvalues> Bitems = new List<Itemvalues>();
-        private List<Itemvalues> CCCitems = new List<Itemvalues>();
-        private List<Itemvalues> Ditems = new List<Itemvalues>();
-        private List<Itemvalues> Eitems = new List<Itemvalues>();
-        private List<Itemvalues> FFFitems = new List<Itemvalues>();
-        private List<Itemvalues> GGitems = new List<Itemvalues>();
+        private List<Itemvalues> InputSignalTypeItems = new List<Itemvalues>();
+        private List<Itemvalues> FullScaleRangeItems = new List<Itemvalues>();
+        private List<Itemvalues> HighPassFilterItems = new List<Itemvalues>();
+        private List<Itemvalues> LowPassFilterItems = new List<Itemvalues>();
+        private List<Itemvalues> SensorOutputItems = new List<Itemvalues>();
+        private List<Itemvalues> PulsesPerRevItems = new List<Itemvalues>();
         private readonly List<Filtervalues> FilteritemsCh1 = new List<Filtervalues>();
         private List<Filtervalues> FilterRangeListCh2 = new List<Filtervalues>();
 
@@ -296,14 +296,14 @@ namespace _5580_Signal_Conditioner.Views
             setUIVisibility(Visibility.Visible, filterProgressText, currentCommandText);
             
             //Attach Datasources
-            cbInputSignal2.ItemsSource = Bitems;
-            cbSensorOutput2.ItemsSource = FFFitems;
-            cbFilterRange2.ItemsSource = Ditems;
-            cbFSR2.ItemsSource = CCCitems;
-            cbEventsRev2.ItemsSource = GGitems;
-            // Both event combos start on the same GGitems list; PopulatePusesPerRev and
+            cbInputSignal2.ItemsSource = InputSignalTypeItems;
+            cbSensorOutput2.ItemsSource = SensorOutputItems;
+            cbFilterRange2.ItemsSource = HighPassFilterItems;
+            cbFSR2.ItemsSource = FullScaleRangeItems;
+            cbEventsRev2.ItemsSource = PulsesPerRevItems;
+            // Both event combos start on the same PulsesPerRevItems list; PopulatePusesPerRev and
             // PopulatePusesPerRev2 later give each its own list.
-            cbEventsRev1.ItemsSource = GGitems;
+            cbEventsRev1.ItemsSource = PulsesPerRevItems;
             cbchannel2ID.ItemsSource = chidItems;
 
             ChannelConfig(ModelCh1, SignalConditionerCH1, "1");
@@ -530,10 +530,10 @@ namespace _5580_Signal_Conditioner.Views
                 {
                     if (ConfigCH2.IsEnabled() && Ch2SensorConfigMode == (int)Ch2SensorModes.Single)
                     {
-                        // PopulateChannel1 gave Bitems a new list, so channel 2 is pointed at it
-                        // again before the index is copied. Both combos must hold the same list
-                        // for the index to mean the same input.
-                        cbInputSignal2.ItemsSource = Bitems;
+                        // PopulateChannel1 gave InputSignalTypeItems a new list, so channel 2 is
+                        // pointed at it again before the index is copied. Both combos must hold the
+                        // same list for the index to mean the same input.
+                        cbInputSignal2.ItemsSource = InputSignalTypeItems;
                         cbInputSignal2.SelectedIndex = cbInputSignal1.SelectedIndex;
                     }
                 }
@@ -828,8 +828,8 @@ namespace _5580_Signal_Conditioner.Views
 
         private void PopulateChannel1()
         {
-            Bitems = DataSettings.GetInputSignalTypeList();
-            cbInputSignal1.ItemsSource = Bitems;
+            InputSignalTypeItems = DataSettings.GetInputSignalTypeList();
+            cbInputSignal1.ItemsSource = InputSignalTypeItems;
             if (!BackwardsCompatible) PopulateFilters();
             // Selecting the input type fires CbInputSignal1_SelectionChanged, which rebuilds the
             // lists and applies defaults. PopulateCurrentValuesCH1 must run after it to replace
@@ -842,9 +842,9 @@ namespace _5580_Signal_Conditioner.Views
         {
             try
             {
-                CCCitems = DataSettings.GetFullScaleRangeList(inputType,
+                FullScaleRangeItems = DataSettings.GetFullScaleRangeList(inputType,
                     SignalConditionerCH1.FullScaleID.Substring(0, 3), SignalConditionerCH1.Impact.Enabled);
-                CCCitemsTemp = new List<Itemvalues>();
+                FullScaleRangeItemsShown = new List<Itemvalues>();
                 // For input "3" the list is cut by position, depending on sensor output index and
                 // unit system. Sensor index 0, metric: keeps items 0-10, 13 and 15-29 (27 items).
                 // Sensor index 0, imperial: keeps 0-9, 12 and 14-28 (26 items). Sensor index 1,
@@ -859,15 +859,15 @@ namespace _5580_Signal_Conditioner.Views
                         case 0:
                             if (UserSettings.MetricUnits)
                             {
-                                CCCitemsTemp.AddRange(CCCitems.GetRange(0, 11));
-                                CCCitemsTemp.AddRange(CCCitems.GetRange(13, 1));
-                                CCCitemsTemp.AddRange(CCCitems.GetRange(15, 15));
+                                FullScaleRangeItemsShown.AddRange(FullScaleRangeItems.GetRange(0, 11));
+                                FullScaleRangeItemsShown.AddRange(FullScaleRangeItems.GetRange(13, 1));
+                                FullScaleRangeItemsShown.AddRange(FullScaleRangeItems.GetRange(15, 15));
                             }
                             else
                             {
-                                CCCitemsTemp.AddRange(CCCitems.GetRange(0, 10));
-                                CCCitemsTemp.AddRange(CCCitems.GetRange(12, 1));
-                                CCCitemsTemp.AddRange(CCCitems.GetRange(14, 15));
+                                FullScaleRangeItemsShown.AddRange(FullScaleRangeItems.GetRange(0, 10));
+                                FullScaleRangeItemsShown.AddRange(FullScaleRangeItems.GetRange(12, 1));
+                                FullScaleRangeItemsShown.AddRange(FullScaleRangeItems.GetRange(14, 15));
                             }
 
 
@@ -875,13 +875,13 @@ namespace _5580_Signal_Conditioner.Views
                         case 1:
                             if (UserSettings.MetricUnits)
                             {
-                                CCCitemsTemp.AddRange(CCCitems.GetRange(0, 15));
-                                CCCitemsTemp.AddRange(CCCitems.GetRange(17, 13));
+                                FullScaleRangeItemsShown.AddRange(FullScaleRangeItems.GetRange(0, 15));
+                                FullScaleRangeItemsShown.AddRange(FullScaleRangeItems.GetRange(17, 13));
                             }
                             else
                             {
-                                CCCitemsTemp.AddRange(CCCitems.GetRange(0, 14));
-                                CCCitemsTemp.AddRange(CCCitems.GetRange(16, 13));
+                                FullScaleRangeItemsShown.AddRange(FullScaleRangeItems.GetRange(0, 14));
+                                FullScaleRangeItemsShown.AddRange(FullScaleRangeItems.GetRange(16, 13));
                             }
 
                             break;
@@ -891,22 +891,22 @@ namespace _5580_Signal_Conditioner.Views
                 }
                 else
                 {
-                    CCCitemsTemp = CCCitems.ToList();
+                    FullScaleRangeItemsShown = FullScaleRangeItems.ToList();
                     if (!VersionManager.RelaysTwoDecimalPlaces)
                     {
                         // When VersionManager.RelaysTwoDecimalPlaces is false, these eight codes
                         // are removed for non-proximity inputs.
                         List<string> fsrsToRemove = new List<string>() { "110A", "111A", "140A", "141A", "310A", "311A", "340A", "341A" };
-                        CCCitemsTemp.RemoveAll(item => fsrsToRemove.Contains(item.Value));
+                        FullScaleRangeItemsShown.RemoveAll(item => fsrsToRemove.Contains(item.Value));
                     }
                 }
 
-                cbFSR1.ItemsSource = CCCitemsTemp;
+                cbFSR1.ItemsSource = FullScaleRangeItemsShown;
                 // FSIndexCH1 changes only on a match; if the stored code is not in the new list,
                 // the earlier index stays.
-                for (var i = 0; i < CCCitemsTemp.Count; i++)
+                for (var i = 0; i < FullScaleRangeItemsShown.Count; i++)
                 {
-                    if (SignalConditionerCH1.FullScaleID == CCCitemsTemp[i].Value)
+                    if (SignalConditionerCH1.FullScaleID == FullScaleRangeItemsShown[i].Value)
                     {
                         FSIndexCH1 = i;
                         break;
@@ -1004,13 +1004,13 @@ namespace _5580_Signal_Conditioner.Views
 
         private void PopulateSensorOutput(string inputType)
         {
-            FFFitems = DataSettings.GetSensorOutputList(inputType);
-            cbSensorOutput1.ItemsSource = FFFitems;
+            SensorOutputItems = DataSettings.GetSensorOutputList(inputType);
+            cbSensorOutput1.ItemsSource = SensorOutputItems;
             // SensorIOIndexCH1 keeps its earlier value when the stored sensor code is not in the
             // new list.
-            for (var i = 0; i < FFFitems.Count; i++)
+            for (var i = 0; i < SensorOutputItems.Count; i++)
             {
-                if (SignalConditionerCH1.SensorOutputID == FFFitems[i].Value)
+                if (SignalConditionerCH1.SensorOutputID == SensorOutputItems[i].Value)
                 {
                     SensorIOIndexCH1 = i;
                     break;
@@ -1020,19 +1020,20 @@ namespace _5580_Signal_Conditioner.Views
 
         private void PopulatePusesPerRev(string inputType)
         {
-            GGitems = DataSettings.GetPulsesPerRevList(inputType);
-            cbEventsRev1.ItemsSource = GGitems;
+            PulsesPerRevItems = DataSettings.GetPulsesPerRevList(inputType);
+            cbEventsRev1.ItemsSource = PulsesPerRevItems;
             // The range comes from the unit's stored full scale code, not the current cbFSR1
             // choice. For a code PopulatePulsesRange does not handle, maxCount is 0, the loop does
             // not run and PulseIndexCH1 keeps its earlier value.
             var maxCount = PopulatePulsesRange(SignalConditionerCH1.FullScaleID);
             for (var i = 1; i <= maxCount; i++)
             {
-                if (int.Parse(SignalConditionerCH1.PulseID) == int.Parse(GGitems[i].Value))
+                if (int.Parse(SignalConditionerCH1.PulseID) == int.Parse(PulsesPerRevItems[i].Value))
                 {
-                    // The combo shows GGitems.GetRange(1, maxCount), entries 1 to maxCount of the
-                    // full list, which is what this loop searches. So full-list position i is
-                    // combo index i - 1: a match at GGitems[5] selects combo index 4.
+                    // The combo shows PulsesPerRevItems.GetRange(1, maxCount), entries 1 to
+                    // maxCount of the full list, which is what this loop searches. So full-list
+                    // position i is combo index i - 1: a match at PulsesPerRevItems[5] selects
+                    // combo index 4.
                     PulseIndexCH1 = i - 1;
                     break;
                 }
@@ -1040,9 +1041,10 @@ namespace _5580_Signal_Conditioner.Views
         }
 
         /// <summary>
-        /// Only speed codes (suffix P) are handled. Each case shows entries 1 to n of GGitems, so
-        /// GGitems must hold at least n + 1 items. For "502P" that is 53 items, shown as combo
-        /// indices 0 to 51. Any other code leaves ItemsSource untouched and returns 0.
+        /// Only speed codes (suffix P) are handled. Each case shows entries 1 to n of
+        /// PulsesPerRevItems, so PulsesPerRevItems must hold at least n + 1 items. For "502P" that
+        /// is 53 items, shown as combo indices 0 to 51. Any other code leaves ItemsSource untouched
+        /// and returns 0.
         /// </summary>
         private int PopulatePulsesRange(string fullscalerange)
         {
@@ -1053,44 +1055,44 @@ namespace _5580_Signal_Conditioner.Views
                 case "501P":
                 case "202P":
                 case "362P":
-                    cbEventsRev1.ItemsSource = GGitems.GetRange(1, 99);
+                    cbEventsRev1.ItemsSource = PulsesPerRevItems.GetRange(1, 99);
                     maxCount = 99;
                     break;
                 case "402P":
-                    cbEventsRev1.ItemsSource = GGitems.GetRange(1, 95);
+                    cbEventsRev1.ItemsSource = PulsesPerRevItems.GetRange(1, 95);
                     maxCount = 95;
                     break;
                 case "502P":
-                    cbEventsRev1.ItemsSource = GGitems.GetRange(1, 52);
+                    cbEventsRev1.ItemsSource = PulsesPerRevItems.GetRange(1, 52);
                     maxCount = 52;
                     break;
                 case "602P":
-                    cbEventsRev1.ItemsSource = GGitems.GetRange(1, 47);
+                    cbEventsRev1.ItemsSource = PulsesPerRevItems.GetRange(1, 47);
                     maxCount = 47;
                     break;
                 case "752P":
-                    cbEventsRev1.ItemsSource = GGitems.GetRange(1, 38);
+                    cbEventsRev1.ItemsSource = PulsesPerRevItems.GetRange(1, 38);
                     maxCount = 38;
                     break;
                 case "103P":
-                    cbEventsRev1.ItemsSource = GGitems.GetRange(1, 31);
+                    cbEventsRev1.ItemsSource = PulsesPerRevItems.GetRange(1, 31);
                     maxCount = 31;
                     break;
                 case "153P":
-                    cbEventsRev1.ItemsSource = GGitems.GetRange(1, 25);
+                    cbEventsRev1.ItemsSource = PulsesPerRevItems.GetRange(1, 25);
                     maxCount = 25;
                     break;
                 case "503P":
-                    cbEventsRev1.ItemsSource = GGitems.GetRange(1, 19);
+                    cbEventsRev1.ItemsSource = PulsesPerRevItems.GetRange(1, 19);
                     maxCount = 19;
                     break;
                 case "603P":
-                    cbEventsRev1.ItemsSource = GGitems.GetRange(1, 12);
+                    cbEventsRev1.ItemsSource = PulsesPerRevItems.GetRange(1, 12);
                     maxCount = 12;
                     break;
                 case "753P":
                 case "104P":
-                    cbEventsRev1.ItemsSource = GGitems.GetRange(1, 3);
+                    cbEventsRev1.ItemsSource = PulsesPerRevItems.GetRange(1, 3);
                     maxCount = 3;
                     break;
             }
@@ -1104,8 +1106,8 @@ namespace _5580_Signal_Conditioner.Views
 
         private void PopulateChannel2()
         {
-            Bitems = DataSettings.GetInputSignalTypeList();
-            cbInputSignal2.ItemsSource = Bitems;
+            InputSignalTypeItems = DataSettings.GetInputSignalTypeList();
+            cbInputSignal2.ItemsSource = InputSignalTypeItems;
             if (Ch2SensorConfigMode == (int)Ch2SensorModes.Single)
             {
                 // Single mode mirrors channel 1's input index. Dual mode uses channel 2's stored
@@ -1122,9 +1124,9 @@ namespace _5580_Signal_Conditioner.Views
 
         private void PopulateFS2(string inputType)
         {
-            CCCitems = DataSettings.GetFullScaleRangeList(inputType,
+            FullScaleRangeItems = DataSettings.GetFullScaleRangeList(inputType,
                 SignalConditionerCH2.FullScaleID.Substring(0, 3), SignalConditionerCH2.Impact.Enabled);
-            CCCitemsTemp = new List<Itemvalues>();
+            FullScaleRangeItemsShown = new List<Itemvalues>();
 
             // Same positional cuts and minimum list sizes as in PopulateFS.
             if (cbInputSignal2.SelectedValue.ToString() == "3")
@@ -1134,28 +1136,28 @@ namespace _5580_Signal_Conditioner.Views
                     case 0:
                         if (UserSettings.MetricUnits)
                         {
-                            CCCitemsTemp.AddRange(CCCitems.GetRange(0, 11));
-                            CCCitemsTemp.AddRange(CCCitems.GetRange(13, 1));
-                            CCCitemsTemp.AddRange(CCCitems.GetRange(15, 15));
+                            FullScaleRangeItemsShown.AddRange(FullScaleRangeItems.GetRange(0, 11));
+                            FullScaleRangeItemsShown.AddRange(FullScaleRangeItems.GetRange(13, 1));
+                            FullScaleRangeItemsShown.AddRange(FullScaleRangeItems.GetRange(15, 15));
                         }
                         else
                         {
-                            CCCitemsTemp.AddRange(CCCitems.GetRange(0, 10));
-                            CCCitemsTemp.AddRange(CCCitems.GetRange(12, 1));
-                            CCCitemsTemp.AddRange(CCCitems.GetRange(14, 15));
+                            FullScaleRangeItemsShown.AddRange(FullScaleRangeItems.GetRange(0, 10));
+                            FullScaleRangeItemsShown.AddRange(FullScaleRangeItems.GetRange(12, 1));
+                            FullScaleRangeItemsShown.AddRange(FullScaleRangeItems.GetRange(14, 15));
                         }
 
                         break;
                     case 1:
                         if (UserSettings.MetricUnits)
                         {
-                            CCCitemsTemp.AddRange(CCCitems.GetRange(0, 15));
-                            CCCitemsTemp.AddRange(CCCitems.GetRange(17, 13));
+                            FullScaleRangeItemsShown.AddRange(FullScaleRangeItems.GetRange(0, 15));
+                            FullScaleRangeItemsShown.AddRange(FullScaleRangeItems.GetRange(17, 13));
                         }
                         else
                         {
-                            CCCitemsTemp.AddRange(CCCitems.GetRange(0, 14));
-                            CCCitemsTemp.AddRange(CCCitems.GetRange(16, 13));
+                            FullScaleRangeItemsShown.AddRange(FullScaleRangeItems.GetRange(0, 14));
+                            FullScaleRangeItemsShown.AddRange(FullScaleRangeItems.GetRange(16, 13));
                         }
                         break;
                 }
@@ -1163,13 +1165,13 @@ namespace _5580_Signal_Conditioner.Views
             }
             else
             {
-                CCCitemsTemp = CCCitems.ToList();
+                FullScaleRangeItemsShown = FullScaleRangeItems.ToList();
             }
 
-            cbFSR2.ItemsSource = CCCitemsTemp;
-            for (var i = 0; i < CCCitemsTemp.Count; i++)
+            cbFSR2.ItemsSource = FullScaleRangeItemsShown;
+            for (var i = 0; i < FullScaleRangeItemsShown.Count; i++)
             {
-                if (SignalConditionerCH2.FullScaleID == CCCitemsTemp[i].Value)
+                if (SignalConditionerCH2.FullScaleID == FullScaleRangeItemsShown[i].Value)
                 {
                     FSIndexCH2 = i;
                     break;
@@ -1179,11 +1181,11 @@ namespace _5580_Signal_Conditioner.Views
 
         private void PopulateSensorInOut2(string inputType)
         {
-            FFFitems = DataSettings.GetSensorOutputList(inputType);
-            cbSensorOutput2.ItemsSource = FFFitems;
-            for (var i = 0; i < FFFitems.Count; i++)
+            SensorOutputItems = DataSettings.GetSensorOutputList(inputType);
+            cbSensorOutput2.ItemsSource = SensorOutputItems;
+            for (var i = 0; i < SensorOutputItems.Count; i++)
             {
-                if (SignalConditionerCH2.SensorOutputID == FFFitems[i].Value)
+                if (SignalConditionerCH2.SensorOutputID == SensorOutputItems[i].Value)
                 {
                     SensorIOIndexCH2 = i;
                     break;
@@ -1193,15 +1195,15 @@ namespace _5580_Signal_Conditioner.Views
 
         private void PopulatePusesPerRev2(string inputType)
         {
-            GGitems = DataSettings.GetPulsesPerRevList(inputType);
-            cbEventsRev2.ItemsSource = GGitems;
+            PulsesPerRevItems = DataSettings.GetPulsesPerRevList(inputType);
+            cbEventsRev2.ItemsSource = PulsesPerRevItems;
             var maxCount = PopulatePulsesRange2(SignalConditionerCH2.FullScaleID);
             for (var i = 1; i <= maxCount; i++)
             {
-                if (int.Parse(SignalConditionerCH2.PulseID) == int.Parse(GGitems[i].Value))
+                if (int.Parse(SignalConditionerCH2.PulseID) == int.Parse(PulsesPerRevItems[i].Value))
                 {
-                    // Same one-entry offset as channel 1: the combo starts at GGitems[1], so
-                    // full-list position i becomes combo index i - 1.
+                    // Same one-entry offset as channel 1: the combo starts at PulsesPerRevItems[1],
+                    // so full-list position i becomes combo index i - 1.
                     PulseIndexCH2 = i - 1;
                     break;
                 }
@@ -1307,45 +1309,45 @@ namespace _5580_Signal_Conditioner.Views
                 case "501P":
                 case "202P":
                 case "362P":
-                    cbEventsRev2.ItemsSource = GGitems.GetRange(1, 99);
+                    cbEventsRev2.ItemsSource = PulsesPerRevItems.GetRange(1, 99);
                     maxCount = 99;
                     break;
                 case "402P":
-                    cbEventsRev2.ItemsSource = GGitems.GetRange(1, 95);
+                    cbEventsRev2.ItemsSource = PulsesPerRevItems.GetRange(1, 95);
                     maxCount = 95;
                     break;
                 case "502P":
-                    cbEventsRev2.ItemsSource = GGitems.GetRange(1, 52);
+                    cbEventsRev2.ItemsSource = PulsesPerRevItems.GetRange(1, 52);
                     maxCount = 52;
                     break;
                 case "602P":
-                    cbEventsRev2.ItemsSource = GGitems.GetRange(1, 47);
+                    cbEventsRev2.ItemsSource = PulsesPerRevItems.GetRange(1, 47);
                     maxCount = 47;
                     break;
                 case "752P":
-                    cbEventsRev2.ItemsSource = GGitems.GetRange(1, 38);
+                    cbEventsRev2.ItemsSource = PulsesPerRevItems.GetRange(1, 38);
                     maxCount = 38;
                     break;
                 case "103P":
-                    cbEventsRev2.ItemsSource = GGitems.GetRange(1, 31);
+                    cbEventsRev2.ItemsSource = PulsesPerRevItems.GetRange(1, 31);
                     maxCount = 31;
                     break;
                 case "153P":
-                    cbEventsRev2.ItemsSource = GGitems.GetRange(1, 25);
+                    cbEventsRev2.ItemsSource = PulsesPerRevItems.GetRange(1, 25);
                     maxCount = 25;
                     break;
                 case "503P":
-                    cbEventsRev2.ItemsSource = GGitems.GetRange(1, 19);
+                    cbEventsRev2.ItemsSource = PulsesPerRevItems.GetRange(1, 19);
                     maxCount = 19;
                     break;
                 case "603P":
-                    cbEventsRev2.ItemsSource = GGitems.GetRange(1, 12);
+                    cbEventsRev2.ItemsSource = PulsesPerRevItems.GetRange(1, 12);
                     maxCount = 12;
                     break;
                 case "753P":
                 case "104P":
                     maxCount = 3;
-                    cbEventsRev2.ItemsSource = GGitems.GetRange(1, 3);
+                    cbEventsRev2.ItemsSource = PulsesPerRevItems.GetRange(1, 3);
                     break;
             }
 
@@ -2979,9 +2981,9 @@ namespace _5580_Signal_Conditioner.Views
             sensorInput.Text = "*Single sensor input";
             if (SignalConditionerCH1.CH2Compatible())
             {
-                // Rebinding to Bitems keeps both input combos on the same list, so copied indices
-                // select the same entries.
-                cbInputSignal2.ItemsSource = Bitems;
+                // Rebinding to InputSignalTypeItems keeps both input combos on the same list, so
+                // copied indices select the same entries.
+                cbInputSignal2.ItemsSource = InputSignalTypeItems;
                 cbInputSignal2.SelectedIndex = cbInputSignal1.SelectedIndex;
                 cbSensorOutput2.SelectedIndex = cbSensorOutput1.SelectedIndex;
             }
@@ -3090,15 +3092,15 @@ namespace _5580_Signal_Conditioner.Views
 
         private void PopulateHPFilter(string inputType)
         {
-            Ditems = DataSettings.GetHighPassFilterList(inputType);
-            cbHPFilter1.ItemsSource = Ditems;
+            HighPassFilterItems = DataSettings.GetHighPassFilterList(inputType);
+            cbHPFilter1.ItemsSource = HighPassFilterItems;
             Console.WriteLine(@"HPFilter1Grid source attached");
         }
 
         private void PopulateLPFilter(string inputType)
         {
-            Eitems = DataSettings.GetLowPassFilterList(inputType);
-            cbLPFilter1.ItemsSource = Eitems;
+            LowPassFilterItems = DataSettings.GetLowPassFilterList(inputType);
+            cbLPFilter1.ItemsSource = LowPassFilterItems;
             Console.WriteLine(@"LPFilter1Grid source attached");
         }
 
@@ -3116,15 +3118,15 @@ namespace _5580_Signal_Conditioner.Views
 
         private void PopulateHPFilter2(string inputType)
         {
-            Ditems = DataSettings.GetHighPassFilterList(inputType);
-            cbHPFilter2.ItemsSource = Ditems;
+            HighPassFilterItems = DataSettings.GetHighPassFilterList(inputType);
+            cbHPFilter2.ItemsSource = HighPassFilterItems;
             Console.WriteLine(@"HPFilter2Grid source attached");
         }
 
         private void PopulateLPFilter2(string inputType)
         {
-            Eitems = DataSettings.GetLowPassFilterList(inputType);
-            cbLPFilter2.ItemsSource = Eitems;
+            LowPassFilterItems = DataSettings.GetLowPassFilterList(inputType);
+            cbLPFilter2.ItemsSource = LowPassFilterItems;
             Console.WriteLine(@"LPFilter2Grid source attached");
         }
 
