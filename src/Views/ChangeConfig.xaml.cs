@@ -301,8 +301,8 @@ namespace _5580_Signal_Conditioner.Views
             cbFilterRange2.ItemsSource = HighPassFilterItems;
             cbFSR2.ItemsSource = FullScaleRangeItems;
             cbEventsRev2.ItemsSource = PulsesPerRevItems;
-            // Both event combos start on the same PulsesPerRevItems list; PopulatePusesPerRev and
-            // PopulatePusesPerRev2 later give each its own list.
+            // Both event combos start on the same PulsesPerRevItems list; PopulatePulsesPerRev and
+            // PopulatePulsesPerRev2 later give each its own list.
             cbEventsRev1.ItemsSource = PulsesPerRevItems;
             cbchannel2ID.ItemsSource = chidItems;
 
@@ -360,7 +360,7 @@ namespace _5580_Signal_Conditioner.Views
                     Ch2EnableMode = 2;
                     cbFilterRange2.SelectedIndex = -1;
                     sensorInput.Text = "";
-                    ch2EnabledBox.Fill = UISetter.SetColor("#696969");
+                    ch2EnabledBox.Fill = UISetter.SetColor(UISetter.UIColors.DIMGRAY);
 
                     EnableBtn.Content = "Enable Channel 2";
                 }
@@ -481,7 +481,7 @@ namespace _5580_Signal_Conditioner.Views
 
         public void SecondChannelEnabled()
         {
-            ch2EnabledBox.Fill = UISetter.SetColor("#53d453");
+            ch2EnabledBox.Fill = UISetter.SetColor(UISetter.UIColors.GREEN);
             AccessKeyEnableBtn.Visibility = Visibility.Hidden;
             EnableBtn.Visibility = Visibility.Visible;
             EnableBtn.Content = "Disable Channel " + MainWindow.Get_ChannelDisplayedNumeral("ch2");
@@ -509,7 +509,7 @@ namespace _5580_Signal_Conditioner.Views
 
                 if (string.Format("{0}", cbInputSignal1.SelectedValue) == "3")
                 {
-                    PopulatePusesPerRev(string.Format("{0}", cbInputSignal1.SelectedValue));
+                    PopulatePulsesPerRev(string.Format("{0}", cbInputSignal1.SelectedValue));
                 }
                 else
                 {
@@ -710,7 +710,7 @@ namespace _5580_Signal_Conditioner.Views
                 }
                 if (cbInputSignal2.SelectedValue.ToString() == "3")
                 {
-                    PopulatePusesPerRev2(cbInputSignal2.SelectedValue.ToString());
+                    PopulatePulsesPerRev2(cbInputSignal2.SelectedValue.ToString());
                 }
                 else
                 {
@@ -1018,7 +1018,7 @@ namespace _5580_Signal_Conditioner.Views
             }
         }
 
-        private void PopulatePusesPerRev(string inputType)
+        private void PopulatePulsesPerRev(string inputType)
         {
             PulsesPerRevItems = DataSettings.GetPulsesPerRevList(inputType);
             cbEventsRev1.ItemsSource = PulsesPerRevItems;
@@ -1193,7 +1193,7 @@ namespace _5580_Signal_Conditioner.Views
             }
         }
 
-        private void PopulatePusesPerRev2(string inputType)
+        private void PopulatePulsesPerRev2(string inputType)
         {
             PulsesPerRevItems = DataSettings.GetPulsesPerRevList(inputType);
             cbEventsRev2.ItemsSource = PulsesPerRevItems;
@@ -1471,7 +1471,7 @@ namespace _5580_Signal_Conditioner.Views
             {
                 setUIEnabledStatus(true, cbchannel2ID, SeparateChan);
                 setUIForeground(Brushes.Black, cbchannel2ID, cbEventsRev2);
-                ch2EnabledBox.Fill = UISetter.SetColor("#53d453");
+                ch2EnabledBox.Fill = UISetter.SetColor(UISetter.UIColors.GREEN);
                 // Reapplies the sensor mode after re-enabling, so single mode grays the mirrored
                 // channel 2 controls again.
                 if (Ch2SensorConfigMode == (int)Ch2SensorModes.Single)
@@ -2942,7 +2942,7 @@ namespace _5580_Signal_Conditioner.Views
             OptionsEnabled(false, (int)Channels.CH2);
             sensorInput.Text = "";
             ch2EnabledBox.Fill =
-                UISetter.SetColor("#696969");
+                UISetter.SetColor(UISetter.UIColors.DIMGRAY);
             EnableBtn.Content = "Enable Channel 2";
         }
 
