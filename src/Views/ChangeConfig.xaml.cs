@@ -1701,7 +1701,7 @@ namespace _5580_Signal_Conditioner.Views
             {
                 if (serialPort.IsOpen)
                 {
-                    var AccessP = "";
+                    var accessPassword = "";
                     // Set before the password prompt; cleared before the access key dialog opens,
                     // or when the password is refused.
                     Chann2_sw = true;
@@ -1713,14 +1713,14 @@ namespace _5580_Signal_Conditioner.Views
                             UserSettings.UserPassword = authWindow.ReceivedPassword;
                             UserSettings.KeepPassword = authWindow.KeepPassword;
                             UserSettings.SavedPassword = authWindow.SavedPassword;
-                            AccessP = authWindow.Password_AK;
+                            accessPassword = authWindow.Password_AK;
                         }));
                     }
                     else
                     {
                         UserSettings.UserPassword = true;
                         UserPass = UserSettings.SavedPassword;
-                        AccessP = UserSettings.SavedPassword;
+                        accessPassword = UserSettings.SavedPassword;
                     }
 
                     if (UserSettings.UserPassword)
@@ -1768,13 +1768,13 @@ namespace _5580_Signal_Conditioner.Views
                                                               + SignalConditionerCH1.HighPassID
                                                               + SignalConditionerCH1.LowPassID;
 
-                                        var stringToSend = ChannAccess.ChannelConfiguration(SignalConditionerCH1.InputID
+                                        var channelConfigured = ChannAccess.ChannelConfiguration(SignalConditionerCH1.InputID
                                             , AccessFS, SignalConditionerCH1.HighPassID
                                             + "-" + SignalConditionerCH1.LowPassID
                                             , SignalConditionerCH1.SensorOutputID);
                                         do
                                         {
-                                        } while (!stringToSend);
+                                        } while (!channelConfigured);
 
                                         //Filtertaps Decimation
                                         Signal_FilterRange filter1 = new Signal_FilterRange();
@@ -1816,9 +1816,9 @@ namespace _5580_Signal_Conditioner.Views
 
                                         // The unlock must reach the unit before the model command;
                                         // the 150 ms pause spaces the two.
-                                        if (AccessP != "")
+                                        if (accessPassword != "")
                                         {
-                                            serialPort.Write("unlk " + AccessP + "\r");
+                                            serialPort.Write("unlk " + accessPassword + "\r");
                                         }
                                         Thread.Sleep(150);
                                         // ChannelID 3 is set on channel 1 before the model
@@ -2082,10 +2082,10 @@ namespace _5580_Signal_Conditioner.Views
                     progressbarProgress.Report(20);
 
                     // Configuration Channel 1
-                    bool stringToSend;
+                    bool channelConfigured;
                     if (BackwardsCompatible)
                     {
-                        stringToSend = ConfigCH1.ChannelConfiguration(SelectedInputValueCH1, SelectedFSRCH1,
+                        channelConfigured = ConfigCH1.ChannelConfiguration(SelectedInputValueCH1, SelectedFSRCH1,
                             SelectedLPF.ToString(), SelectedSensorCH1);
                     }
                     else
@@ -2108,13 +2108,13 @@ namespace _5580_Signal_Conditioner.Views
                                 ConfigCH1.ChannelID = $"{cbchannel1ID.SelectedValue}";
                             });
                         }
-                        stringToSend = ConfigCH1.ChannelConfiguration(SelectedInputValueCH1, SelectedFSRCH1,
+                        channelConfigured = ConfigCH1.ChannelConfiguration(SelectedInputValueCH1, SelectedFSRCH1,
                             SelectedFilterCH1, SelectedSensorCH1);
                     }
                     do
                     {
                     }
-                    while (!stringToSend);
+                    while (!channelConfigured);
 
                     Relays relays = SignalConditionerCH1.Relay;
                     // Same fixed levels as in AccessConfiguration when a position probe is used.
@@ -2168,42 +2168,42 @@ namespace _5580_Signal_Conditioner.Views
                                 // power off. Dual mode below uses its own input with power on.
                                 ConfigCH2.InputChannel = "ch1";
                                 ConfigCH2.PowerMode = "off";
-                                bool stringToSend2;
+                                bool channel2Configured;
                                 if (BackwardsCompatible)
                                 {
-                                    stringToSend2 = ConfigCH2.ChannelConfiguration(SelectedInputValueCH2, SelectedFSRCH2
+                                    channel2Configured = ConfigCH2.ChannelConfiguration(SelectedInputValueCH2, SelectedFSRCH2
                                         , SelectedLPF2.ToString(), SelectedSensorCH2);
                                 }
                                 else
                                 {
-                                    stringToSend2 = ConfigCH2.ChannelConfiguration(SelectedInputValueCH2, SelectedFSRCH2
+                                    channel2Configured = ConfigCH2.ChannelConfiguration(SelectedInputValueCH2, SelectedFSRCH2
                                         , SelectedFilterCH2, SelectedSensorCH2);
                                 }
                                 do
                                 {
                                 }
-                                while (!stringToSend2);
+                                while (!channel2Configured);
                             }
                             if (Ch2SensorConfigMode == (int)Ch2SensorModes.Dual)
                             {
                                 ConfigCH2.InputChannel = "ch2";
                                 ConfigCH2.PowerMode = "pwon";
-                                bool stringToSend2;
+                                bool channel2Configured;
                                 if (BackwardsCompatible)
                                 {
-                                    stringToSend2 = ConfigCH2.ChannelConfiguration(SelectedInputValueCH2, SelectedFSRCH2
+                                    channel2Configured = ConfigCH2.ChannelConfiguration(SelectedInputValueCH2, SelectedFSRCH2
                                         , SelectedLPF2.ToString(), SelectedSensorCH2);
                                 }
                                 else
                                 {
-                                    stringToSend2 = ConfigCH2.ChannelConfiguration(SelectedInputValueCH2, SelectedFSRCH2
+                                    channel2Configured = ConfigCH2.ChannelConfiguration(SelectedInputValueCH2, SelectedFSRCH2
                                     , SelectedFilterCH2, SelectedSensorCH2);
                                 }
 
                                 do
                                 {
                                 }
-                                while (!stringToSend2);
+                                while (!channel2Configured);
                             }
                             var relays2 = SignalConditionerCH2.Relay;
                             if (SignalConditionerCH2.HasRelays() && ConfigCH2.HasPositionProbe())
@@ -2869,13 +2869,13 @@ namespace _5580_Signal_Conditioner.Views
                                           + SignalConditionerCH1.LowPassID;
                 // SelectedFilterCH1 is overwritten with channel 1's stored band pass.
                 SelectedFilterCH1 = $"{SignalConditionerCH1.HighPassID}-{SignalConditionerCH1.LowPassID}";
-                var stringToSend = enableCH2.ChannelConfiguration(SignalConditionerCH1.InputID, EnableFS
+                var channelConfigured = enableCH2.ChannelConfiguration(SignalConditionerCH1.InputID, EnableFS
                                                                     , SelectedFilterCH1
                                                                     , SignalConditionerCH1.SensorOutputID);
                 do
                 {
                 }
-                while (!stringToSend);
+                while (!channelConfigured);
 
                 //Filtertaps Decimation
                 var filter1 = new Signal_FilterRange();
