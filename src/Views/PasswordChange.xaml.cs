@@ -86,8 +86,8 @@ namespace _5580_Signal_Conditioner.Views
 
             if (dialogResult != MessageBoxResult.Yes) return;
 
-            ForgotPassword dlg1 = new ForgotPassword(CurrentPort);
-            dlg1.ShowDialog();
+            ForgotPassword dialog = new ForgotPassword(CurrentPort);
+            dialog.ShowDialog();
         }
     }
 }

@@ -108,8 +108,8 @@ namespace _5580_Signal_Conditioner.Views
         
         private void Label_Click(object sender, MouseButtonEventArgs e)
         {
-            PasswordChange dlg1 = new PasswordChange(CurrentPort);
-            dlg1.ShowDialog();
+            PasswordChange dialog = new PasswordChange(CurrentPort);
+            dialog.ShowDialog();
         }
     }
 }
