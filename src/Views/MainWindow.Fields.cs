@@ -29,8 +29,8 @@ namespace _5580_Signal_Conditioner.Views
         /// <summary>
         /// Both channel units live for the whole process and are created before any port is found.
         /// </summary>
-        private static NormevexUnit SignalConditionerCH1 = new NormevexUnit("ch1");
-        private static NormevexUnit SignalConditionerCH2 = new NormevexUnit("ch2");
+        private static NormevexUnit SignalConditionerCH1 = new NormevexUnit(_CH1);
+        private static NormevexUnit SignalConditionerCH2 = new NormevexUnit(_CH2);
 
         public static string DirectionSelectedCH1 { get; set; } = null;
         public static string DirectionSelectedCH2 { get; set; } = null;
